@@ -1,0 +1,15 @@
+namespace TDMSLibrary2DSoC
+{
+	/// <summary>
+	/// Summary statistics of a geometry; value type, so copies are independent.
+	/// </summary>
+	public struct geometryStatistics
+    {
+		public double max;
+		public double min;
+		public double mean;
+		public double variance;
+		public double samplevariation;
+		public double standarddeviation;
+    }
+}
