@@ -201,7 +201,7 @@ namespace TDMSLibrary2DSoC
                                     // Interval power is scaled by 1,000,000 to be compared with
                                     // power_limit. For example, a peak of 0.00002 becomes 20. The
                                     // island's static power is then added.
-                                    max = (float)(indPik.Max() * 1000000) + soc.spower[n[i].island - 1, n[i].Vk[n[i].selectedV - 1]];
+                                    max = (float)(indPik.Max() * 1000000) + soc.spower[n[i].island - 1, n[i].selectedV - 1];
 
                                 }
                                 else

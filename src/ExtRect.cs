@@ -29,6 +29,11 @@ namespace TDMSLibrary2DSoC
         public float wrapper_impact;
         public float P_INTERVAL;
 
+        public ExtRect()
+        {
+            this.SR_checked = false;
+        }
+
         public ExtRect(Rect r)
         {
             this.r = r;

@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using SimulatedAnnealing;
 using System.Globalization;
 using static TDMSLibrary2DSoC.GetMetricUnit;
 

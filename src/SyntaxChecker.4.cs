@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.UIElements;
-using UnityEngine.UI;
 using OxyPlot;
 using OxyPlot.Axes;
 using OxyPlot.Series;

@@ -12,7 +12,7 @@ namespace TDMSLibrary2DSoC
 	/// Validates a HotSpot steady-state file and fills a caller-owned dictionary with block
 	/// temperatures in Celsius.
 	/// </summary>
-	public class SyntaxChecker
+	public partial class SyntaxChecker
 	{
 		/// <summary>
 		/// Checks the syntax of a given steady state file of HotSpot

@@ -7,7 +7,7 @@ using System.Globalization;
 
 namespace TDMSLibrary2DSoC
 {
-    public class SyntaxChecker
+    public partial class SyntaxChecker
     {
         SyntaxCheckerResults scr = new SyntaxCheckerResults();
         GetMetricUnit mu = new GetMetricUnit();

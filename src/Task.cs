@@ -295,11 +295,11 @@ namespace TDMSLibrary2DSoC
                         timestamps_power.Add(power_content[i].Split('#')[0].Trim());
                         if (power_content[i].Trim().StartsWith("timescale"))
                         {
-                            // A timescale line is read as "timescale:<value>:<unit>", with
-                            // anything after '#' ignored. The factor rescales the unit to
+                            // A timescale line is read as "timescale:<value>:<unit>, NoF:<n>,
+                            // NoV:<n>", with anything after '#' ignored. The factor rescales the unit to
                             // microseconds, so for example "timescale:10:ns" gives P_INTERVAL =
                             // 0.01.
-                            float timefactor = Convert.ToSingle(mu.unitsByAbrev[power_content[i].Split(':')[2].Split('#')[0].Trim()].c / mu.unitsByAbrev[baseunits[4]].c);
+                            float timefactor = Convert.ToSingle(mu.unitsByAbrev[power_content[i].Split('#')[0].Split(',')[0].Split(':')[2].Trim()].c / mu.unitsByAbrev[baseunits[4]].c);
                             P_INTERVAL = float.Parse(power_content[i].Split(':')[1].Split('#')[0].Trim(), System.Globalization.CultureInfo.InvariantCulture.NumberFormat) * timefactor;
                         }
                     }

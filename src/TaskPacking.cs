@@ -1954,7 +1954,7 @@ namespace TDMSLibrary2DSoC
         /// <summary>
         /// Same neighbour rules as FRcheckForSR, used by the free-rectangle heuristics.
         /// fHeightForSR is the height of the free rect the node was taken from. On success with
-        /// only a lower neighbour, n is adjusted through its yMin.
+        /// only a lower neighbour, n is moved up by its SR.
         /// </summary>
         public bool checkForSR(List<ExtRect> u, ExtRect n, float fHeightForSR, int[,] conc)
         {
@@ -1974,7 +1974,7 @@ namespace TDMSLibrary2DSoC
                 if (fHeightForSR < (n.r.height + n.SR)) constraintSR = true;
                 else
                 {
-                    n.r.yMin = n.r.yMin + n.SR;
+                    n.r.y = n.r.y + n.SR;
                     
                 }
             }
@@ -2097,9 +2097,6 @@ namespace TDMSLibrary2DSoC
                             else unplacedRect.r.y = newUsedSFRec[positionScore].r.yMax;
                             unplacedRect.r.width = ATEF;
                             unplacedRect.r.height = newUsedRectanglesAR[l].r.height;
-                            // The returned flag is not read here. The call matters only for
-                            // extending the height by SR.
-                            FRcheckForSR(usedRectangles, unplacedRect, (binHeight - unplacedRect.r.y), concurrency);
 
                             if (power_enable && power_limit.Length>1)
                             {
@@ -2168,6 +2165,9 @@ namespace TDMSLibrary2DSoC
 
 
 
+                            // The returned flag is not read here. The call matters only for
+                            // extending the height by SR.
+                            FRcheckForSR(usedRectangles, unplacedRect, (binHeight - unplacedRect.r.y), concurrency);
                             if (power_enable)
                             {
                                 if (use_power_intervals)

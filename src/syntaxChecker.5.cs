@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using static TDMSLibrary2DSoC.createSoC;
-using UnityEngine.SocialPlatforms;
 using RTree;
 
 namespace TDMSLibrary2DSoC

@@ -1,0 +1,113 @@
+using System.IO;
+using TDMSLibrary2DSoC;
+using Xunit;
+
+namespace TDMSLibrary2DSoC.Tests
+{
+    public class CheckerTests
+    {
+        [Fact]
+        public void SetupFileAndFrequencies()
+        {
+            string dir = Data.Copy();
+            string init = Path.Combine(dir, "soc1.init2D");
+            SyntaxChecker sc = new SyntaxChecker();
+            sc.checkInit2DSyntax(init, Path.Combine(dir, "soc1.soc"));
+            sc.checkFrequencyCombatibility(new createSoC());
+            Assert.Equal(new[] { "soc1:OK", "Proceed:Syntax OK." }, sc.SCResults.INITMESSAGES);
+            Assert.Equal("OK", sc.SCResults.FREQCOMPMESSAGES[0]);
+
+            Data.Replace(init, "MAX_ATE_F: 100 : MHz", "MAX_ATE_F: 10");
+            sc.checkInit2DSyntax(init, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal("soc1:FAIL", sc.SCResults.INITMESSAGES[0]);
+            Assert.Contains("Check MAX_ATE_F unit dimension. Wrong syntax or it is missing.", sc.SCResults.INITMESSAGES);
+
+            Data.Replace(init, "MAX_ATE_F: 10", "MAX_ATE_F: 10 : MHz");
+            sc = new SyntaxChecker();
+            sc.checkInit2DSyntax(init, Path.Combine(dir, "soc1.soc"));
+            sc.checkFrequencyCombatibility(new createSoC());
+            Assert.Equal("soc1:OK", sc.SCResults.INITMESSAGES[0]);
+            Assert.Equal(new[] { "FAIL", "Error:ATE Frequency must be greater than minimum frequency used in TDM." }, sc.SCResults.FREQCOMPMESSAGES);
+        }
+
+        [Fact]
+        public void CoreDataFile()
+        {
+            string dir = Data.Copy();
+            string cdf = Path.Combine(dir, "coreA.cdf");
+            SyntaxChecker sc = new SyntaxChecker();
+            sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal(new[] { "coreA:OK", "Proceed:Syntax OK." }, sc.SCResults.COREDATAMESSAGES);
+
+            Data.Replace(cdf, "(F2,V2) 600 ]", "(F2,V2) 600 (F3,V2) 700 ]");
+            sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal("coreA:FAIL", sc.SCResults.COREDATAMESSAGES[0]);
+            Assert.Contains("Check syntax in TI_TIME.", sc.SCResults.COREDATAMESSAGES);
+        }
+
+        [Fact]
+        public void SoCThenTAM()
+        {
+            string dir = Data.Copy();
+            string soc = Path.Combine(dir, "soc1.soc");
+            string tam = Path.Combine(dir, "soc1.tam");
+            SyntaxChecker sc = new SyntaxChecker();
+            sc.checkSoCSyntax(soc);
+            sc.checkTAMSyntax(tam, soc);
+            Assert.Equal("OK", sc.SCResults.SOCMESSAGES[0]);
+            Assert.StartsWith("Proceed", sc.SCResults.SOCMESSAGES[1]);
+            Assert.Equal("OK", sc.SCResults.TAMMESSAGES[0]);
+
+            Data.Replace(tam, "MAX_ATE_F:\t100 :   MHz", "");
+            sc = new SyntaxChecker();
+            sc.checkSoCSyntax(soc);
+            sc.checkTAMSyntax(tam, soc);
+            Assert.NotEqual("OK", sc.SCResults.TAMMESSAGES[0]);
+
+            File.WriteAllText(soc, File.ReadAllText(soc).Replace("TI_TIME:", "#TI_TIME:"));
+            sc.checkSoCSyntax(soc);
+            Assert.NotEqual("OK", sc.SCResults.SOCMESSAGES[0]);
+            Assert.Contains("TI_TIME", sc.SCResults.SOCMESSAGES[1]);
+        }
+
+        [Fact]
+        public void ConfigurationAndThermalSettings()
+        {
+            string dir = Data.Copy();
+            string config = Config(dir);
+            SyntaxChecker sc = new SyntaxChecker();
+            sc.checkConfigSyntax(config, new createSoC());
+            Assert.Equal(new[] { "soc1:OK", "Proceed:Syntax OK." }, sc.SCResults.CONFIGMESSAGES);
+            Assert.Equal(Path.Combine(dir, "soc1.soc"), sc.SCResults.CONFIG[0]);
+            Assert.Equal("GRD", sc.SCResults.CONFIG[2]);
+            Assert.Equal("0", sc.SCResults.CONFIG[3]);
+            Assert.Equal("10", sc.SCResults.CONFIG[13]);
+            Assert.Equal("us", sc.SCResults.CONFIG[14]);
+            Assert.Equal(new[] { "WIN", "false", "false", "318.15", "2", "false" }, sc.SCResults.HOTSPOTPARAMETERS);
+
+            sc.checkHotspotParameters(Path.Combine(dir, "soc1.soc"), false, "", true, "318.15", false, true);
+            Assert.Equal("HOTSPOT:OK", sc.SCResults.HOTSPOTMESSAGES[0]);
+            Assert.Equal("true", sc.SCResults.HOTSPOTPARAMETERS[5]);
+
+            Data.Replace(config, "Method=GRD", "Method=");
+            sc = new SyntaxChecker();
+            sc.checkConfigSyntax(config, new createSoC());
+            Assert.Equal("soc1:FAIL", sc.SCResults.CONFIGMESSAGES[0]);
+            Assert.Contains("Method:No value.", sc.SCResults.CONFIGMESSAGES);
+            Assert.Null(sc.SCResults.CONFIG[2]);
+        }
+
+        /// <summary>
+        /// Writes the test configuration with this folder's paths.
+        /// </summary>
+        public static string Config(string dir)
+        {
+            string config = Path.Combine(dir, "soc1.c2d");
+            string text = File.ReadAllText(config).Replace("{dir}", dir)
+                .Replace("{scheduler}", Path.Combine(Data.Root, "example", "2DTDMConsole.exe"))
+                .Replace("{hotspot}", Data.CopyHotspot(dir));
+            File.WriteAllText(config, text);
+            return config;
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using TDMSLibrary2DSoC;
+
+namespace TDMSLibrary2DSoC.Tests
+{
+    /// <summary>
+    /// Copies the test inputs to a fresh folder, since the library writes beside its inputs.
+    /// </summary>
+    static class Data
+    {
+        public static readonly string[] NoThermal = { "WIN", "false", "false", "318.15", "2", "false" };
+
+        public static string Root
+        {
+            get
+            {
+                string dir = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "TDMSLibrary2DSoC.sln")))
+                {
+                    dir = Path.GetDirectoryName(dir);
+                }
+                return dir;
+            }
+        }
+
+        public static string Copy()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "tdms-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "tests", "data")))
+            {
+                File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            }
+            return dir;
+        }
+
+        /// <summary>
+        /// Copies the thermal simulator stand-in, whose configuration the library rewrites.
+        /// </summary>
+        public static string CopyHotspot(string dir)
+        {
+            string hotspot = Path.Combine(dir, "hotspot");
+            Directory.CreateDirectory(hotspot);
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "stubs", "hotspot")))
+            {
+                File.Copy(file, Path.Combine(hotspot, Path.GetFileName(file)));
+            }
+            return hotspot;
+        }
+
+        public static string[] CoreFiles(string dir)
+        {
+            return new[] { "coreA", "coreB", "coreC" }.Select(c => Path.Combine(dir, c + ".cdf")).ToArray();
+        }
+
+        /// <summary>
+        /// Derives soc1.soc and soc1.tam from the setup file, running the floorplanner when asked.
+        /// </summary>
+        public static createSoC Derive(string dir, string hotspot, string[] parameters)
+        {
+            createSoC cs = new createSoC();
+            cs.CoreDataFiles = CoreFiles(dir);
+            IP2DSoC data = cs.Derive2DIPSoCWFP(Path.Combine(dir, "soc1.soc"), Path.Combine(dir, "soc1.init2D"), hotspot, parameters);
+            if (parameters[2] == "true")
+            {
+                Run(data.StartInfo);
+            }
+            cs.concludeFloorplanWFP(data);
+            return cs;
+        }
+
+        public static void Run(ProcessStartInfo info)
+        {
+            using (Process process = Process.Start(info))
+            {
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException(info.FileName + " exited with " + process.ExitCode);
+                }
+            }
+        }
+
+        public static SoC2DConf Load(string dir, string hotspot, string[] parameters)
+        {
+            return new SoC2DConf(Path.Combine(dir, "soc1.soc"), Path.Combine(dir, "soc1.tam"), hotspot, parameters, true, true, true, true, null);
+        }
+
+        public static void Replace(string file, string oldText, string newText)
+        {
+            string text = File.ReadAllText(file);
+            if (!text.Contains(oldText))
+            {
+                throw new ArgumentException(oldText + " is not in " + file);
+            }
+            File.WriteAllText(file, text.Replace(oldText, newText));
+        }
+    }
+}
