@@ -126,12 +126,12 @@ namespace TDMSLibrary2DSoC {
                         string[] i;
                         i = rssoct[t].Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(' ');
                         // The array has room for half the tokens, which assumes the names
-                        // alternate with C-labelled tokens. Any token containing "C" is skipped as
+                        // alternate with "(C..)" labels. Any token containing "(C" is skipped as
                         // a label.
                         Corename = new string[i.Length / 2];
                         int p = 0;
                         for (int j = 0; j < i.Length; j++) {
-                            if (!i[j].Contains("C") && i[j] != "") {
+                            if (!i[j].Contains("(C") && i[j] != "") {
                                 Corename[p] = i[j];
                                 p++;
                             }

@@ -619,7 +619,7 @@ namespace TDMSLibrary2DSoC
                                     }
                                 }
                             }
-                            ptraces[t.core - 1] = string.Format("{0:0.000000}", t.SPk[spfindex,spvindex] * 0.000001 * powerfactor); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); pcore[t.core - 1] = t.core;
+                            ptraces[t.core - 1] = string.Format("{0:0.000000}", t.SPk[spfindex,spvindex] * 0.000001 * powerfactor); total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); pcore[t.core - 1] = t.core;
                         }
                     }
                 });

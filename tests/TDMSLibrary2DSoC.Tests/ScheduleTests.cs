@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TDMSLibrary2DSoC;
+using Xunit;
+
+namespace TDMSLibrary2DSoC.Tests
+{
+    public class ScheduleTests
+    {
+        static readonly TimeScale Period = new TimeScale(10, "us");
+
+        static List<Task> RunGreedy(SoC2DConf soc, int enhance, float[] limit, bool produceRegSched = false, bool producePtrace = false, bool intervals = false)
+        {
+            return new Greedy(soc, 100000000, enhance, limit, Period, true, false, true, produceRegSched, producePtrace, intervals, new string[0]).StartGreedy();
+        }
+
+        static void AssertResultFiles(string dir, List<Task> tasks)
+        {
+            Assert.NotNull(tasks);
+            Assert.Equal(7, tasks.Count);
+            Assert.Equal(new[] { "OK", "Proceed:Syntax OK." }, new SyntaxChecker().CheckTestsFromFile(Path.Combine(dir, "soc1_Grd.r2d")));
+            Assert.True(File.Exists(Path.Combine(dir, "soc1_Grd2D.tex")));
+            Assert.True(File.Exists(Path.Combine(dir, "timescale.txt")));
+            string log = File.ReadAllText(Path.Combine(dir, "soc1_Grd2D.log"));
+            Assert.Contains("Number of constraint-oriented errors: 0", log);
+            Assert.DoesNotContain("No Errors: False", log);
+        }
+
+        [Fact]
+        public void LoadSoCAndTAM()
+        {
+            string dir = Data.Copy();
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            Assert.Equal(new[] { 1, 2 }, soc.I);
+            Assert.Equal(new[] { 1, 2, 3, 4 }, soc.C);
+            Assert.Equal(new[] { 1, 1, 1, 2 }, soc.CoresPerIsland);
+            Assert.Equal(new float[] { 100, 50 }, soc.FQ);
+            Assert.Equal(0, soc.Fmax[1, 1]);
+            Assert.Equal(100, soc.Fmax[1, 0]);
+            Assert.Equal(1000, soc.TperCperFperV[1, 1, 2]);
+            Assert.Equal(180000, soc.PperCperFperV[1, 0, 0]);
+            Assert.Equal(30000, soc.spower[0, 1]);
+            Assert.Equal(new[] { 1, 1, 2, 2 }, soc.Bus);
+            Assert.Equal(2, soc.BusNum);
+            Assert.Equal(100, soc.ATEF);
+            Assert.Equal(new float[] { 900000, 400000 }, soc.Plimit);
+            Assert.Equal(new float[] { 70000, 70000, 120000, 20000 }, soc.LoadPerCore);
+        }
+
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void GreedySchedule(int enhance)
+        {
+            string dir = Data.Copy();
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            List<Task> tasks = RunGreedy(soc, enhance, soc.Plimit);
+            AssertResultFiles(dir, tasks);
+            Assert.DoesNotContain(tasks, t => t.core == 4 && t.selectedV == 2);
+        }
+
+        [Theory]
+        [InlineData(1, 0)]
+        [InlineData(2, 0)]
+        [InlineData(3, 1)]
+        public void AnnealingSchedule(int saImpl, int rpImpl)
+        {
+            string dir = Data.Copy();
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            List<Task> tasks = new Annealing(soc, 3, 0.9, 100, 100000000, saImpl, rpImpl, soc.Plimit, Period,
+                true, false, true, false, false, false, false, new string[0]).CLStartAnnealing(0);
+            AssertResultFiles(dir, tasks);
+        }
+
+        [Fact]
+        public void RegisterSchedule()
+        {
+            string dir = Data.Copy();
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            RunGreedy(soc, 0, soc.Plimit, produceRegSched: true);
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "soc1_RegSched_soc1.v2d"));
+            Assert.Contains(lines, l => l.StartsWith("T: 0"));
+            Assert.Contains(lines, l => l.Contains("C4 V1"));
+            Assert.Contains(lines, l => l.StartsWith("Vector  0: "));
+        }
+
+        [Fact]
+        public void PowerTraceOfSchedule()
+        {
+            string dir = Data.Copy();
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            List<Task> tasks = RunGreedy(soc, 0, soc.Plimit, producePtrace: true);
+            float end = tasks.Max(t => t.ET);
+            SyntaxChecker sc = new SyntaxChecker();
+            List<pMeasurementSet> power = new List<pMeasurementSet>();
+            Assert.Equal("OK", sc.checkPtraceSyntax(Path.Combine(dir, "soc1.ptrace"), Period, power)[0]);
+            Assert.Equal(4, power.Count);
+            string[] totals = File.ReadAllLines(Path.Combine(dir, "soc1.ptotal2D"));
+            Assert.Equal("OK", sc.checkPtotalSyntax(totals, Period, new List<pMeasurementSet>())[0]);
+            Assert.Equal((int)(end / 10) - (end % 10 == 0 ? 1 : 0), totals.Length);
+            Assert.True(power.Single(p => p.coreId == "C1").powerSerie[0].y > 0.12f);
+        }
+
+        [Fact]
+        public void PowerTraceFromCorePowerIntervals()
+        {
+            string dir = Data.Copy();
+            SyntaxChecker sc = new SyntaxChecker();
+            Assert.Equal("OK", sc.checkCPtraceSyntaxSimple(Path.Combine(dir, "coreA.cptrace"), new List<pMeasurementSet>())[0]);
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            List<Task> tasks = RunGreedy(soc, 0, soc.Plimit, producePtrace: true, intervals: true);
+            Assert.NotNull(tasks);
+            Assert.All(tasks, t => Assert.Equal(100, t.P_INTERVAL));
+            Assert.Equal("100:us", File.ReadAllLines(Path.Combine(dir, "timescale.txt"))[0]);
+            Assert.Equal(new[] { "OK", "Proceed:OK" }, sc.checkPtraceSyntax(Path.Combine(dir, "soc1.ptrace"), new TimeScale(100, "us"), new List<pMeasurementSet>()));
+            Assert.Equal("OK", sc.checkPtotalSyntax(File.ReadAllLines(Path.Combine(dir, "soc1.ptotal2D")), new TimeScale(100, "us"), new List<pMeasurementSet>())[0]);
+
+            File.AppendAllText(Path.Combine(dir, "coreA.cptrace"), "0.1\t0.2\t0.3\n");
+            string[] result = sc.checkCPtraceSyntaxSimple(Path.Combine(dir, "coreA.cptrace"), new List<pMeasurementSet>());
+            Assert.Equal(new[] { "Fail", "Error:Check syntax in .cptrace file (Line 18). " }, result.Take(2));
+        }
+
+        [Fact]
+        public void RescaleCorePowerTrace()
+        {
+            string dir = Data.Copy();
+            string trace = Path.Combine(dir, "scan.cptrace");
+            File.WriteAllLines(trace, new[] { "timescale:10:us", "9 9 9 9" });
+            SyntaxChecker sc = new SyntaxChecker();
+            sc.handlecptrace(trace, 1, true);
+            string[] byFrequency = File.ReadAllLines(Path.Combine(dir, "scan_new.cptrace"));
+            Assert.Equal("timescale:10:us", byFrequency[0]);
+            Assert.Equal("20\t10\t10\t10\t10", byFrequency[1]);
+            sc.handlecptrace(trace, 1, false);
+            string[] byVoltage = File.ReadAllLines(Path.Combine(dir, "scan_new.cptrace"));
+            Assert.StartsWith("6.712810\t9.000000\t11.621901\t6.712810\t", byVoltage[1]);
+        }
+
+        [Fact]
+        public void ScheduleKeepsVoltageFrequencyAndPowerRules()
+        {
+            string dir = Data.Copy();
+            Data.Replace(Path.Combine(dir, "soc1.soc"), "(C4,F1,V1) 200", "(C4,F1,V1) 0");
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            float[] limit = { 400000, 400000 };
+            List<Task> tasks = RunGreedy(soc, 0, limit);
+            Assert.NotNull(tasks);
+            Task c4 = tasks.Single(t => t.core == 4);
+            Assert.Equal(50, c4.Fmax);
+            Assert.Equal(400, c4.ET - c4.ST);
+            foreach (Task t in tasks)
+            {
+                Assert.True(t.Fk[t.selectedFQ] <= t.Fmax);
+                List<Task> active = tasks.FindAll(p => p.island == t.island && p.ST <= t.ST && p.ET > t.ST);
+                Assert.DoesNotContain(active, p => p.selectedV != t.selectedV);
+                Assert.True(active.Sum(p => p.Pk[p.selectedFQ, p.selectedV - 1]) + soc.spower[t.island - 1, t.selectedV - 1] <= limit[t.island - 1]);
+            }
+        }
+    }
+}
