@@ -1327,9 +1327,9 @@ namespace TDMSLibrary2DSoC
         public void ReArrangefreeRectsWFP(List<IPCORE> f)
         {
             List<IPCORE> newfreerects = new List<IPCORE>();
-            f.ForEach(t =>
+            f.ToList().ForEach(t =>
             {
-                f.ForEach(p =>
+                f.ToList().ForEach(p =>
                 {
                     if (t.Frame.rect.xMax == p.Frame.rect.xMin)
                     {
@@ -1374,9 +1374,8 @@ namespace TDMSLibrary2DSoC
                                 resFrect.Frame.rect.width = p.Frame.rect.width;
                                 resFrect.Frame.rect.height = (p.Frame.rect.yMax - t.Frame.rect.yMax);
                             }
-                            // Removing from f while f.ForEach iterates it makes List<T>.ForEach
-                            // throw InvalidOperationException on the next step. At most one pair
-                            // is therefore processed per call before the exception propagates.
+                            // The loops walk copies of f, so removing the merged pair from f is
+                            // safe.
                             f.Remove(p);
                             f.Remove(t);
                             newfreerects.Add(mergedRect);
