@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace TDMSLibrary2DSoC.Tests
+{
+    [CollectionDefinition("Example", DisableParallelization = true)]
+    public class ExampleCollection
+    {
+    }
+
+    /// <summary>
+    /// Runs the example on a copy of its data, laid out as the README lays it out.
+    /// </summary>
+    [Collection("Example")]
+    public class ExampleTests
+    {
+        static string Run(params string[] args)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal(0, TDMSExample.Program.Main(args));
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        static string Setup()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "tdms-example-" + Guid.NewGuid().ToString("N"));
+            string run = Path.Combine(root, "run");
+            Directory.CreateDirectory(run);
+            File.Copy(Path.Combine(Data.Root, "example", "2DTDMConsole.exe"), Path.Combine(root, "2DTDMConsole.exe"));
+            foreach (string file in Directory.GetFiles(Path.Combine(Data.Root, "example", "data")))
+            {
+                File.Copy(file, Path.Combine(run, Path.GetFileName(file)));
+            }
+            Data.CopyHotspot(run);
+            string output = Run(Path.Combine(run, "soc1.init2D"), Path.Combine(run, "alu.cdf"), Path.Combine(run, "fpu.cdf"), Path.Combine(run, "dma.cdf"));
+            Assert.Contains("CDF:IPCORES:OK", output);
+            Assert.Contains(Path.Combine(run, "soc1.tam"), output);
+            return run;
+        }
+
+        [Theory]
+        [InlineData("soc1.c2d")]
+        [InlineData("soc1-sa.c2d")]
+        public void SetupThenConfiguration(string config)
+        {
+            string run = Setup();
+            string output = Run(Path.Combine(run, config));
+            Assert.Contains("Schedule time: ", output);
+            foreach (string written in new[] { "soc1_Grd.r2d", "soc1_Grd2D.tex", "soc1_Grd2D.log", "soc1.ptrace", "soc1.ttotal2D", "soc1_RegSched_soc1.v2d" })
+            {
+                Assert.Contains(Path.Combine(run, written), output);
+            }
+        }
+
+        [Fact]
+        public void ConfigurationWithAMistake()
+        {
+            string run = Setup();
+            Data.Replace(Path.Combine(run, "soc1.c2d"), "Binheight=100000000", "Binheight=");
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            int result = TDMSExample.Program.Main(new[] { Path.Combine(run, "soc1.c2d") });
+            Console.SetOut(console);
+            Assert.Equal(1, result);
+            Assert.Contains("Binheight:No value.", output.ToString());
+            Assert.False(File.Exists(Path.Combine(run, "soc1_Grd.r2d")));
+        }
+    }
+}
