@@ -25,12 +25,13 @@ namespace TDMSExample
                 return 1;
             }
             string file = Path.GetFullPath(args[0]);
-            DateTime start = DateTime.Now;
+            string folder = Path.GetDirectoryName(file);
+            Dictionary<string, DateTime> before = Directory.GetFiles(folder).ToDictionary(f => f, File.GetLastWriteTimeUtc);
             int result = Path.GetExtension(file) == ".c2d" ? Schedule(file) : Derive(file, args.Skip(1).Select(Path.GetFullPath).ToArray(), args.Skip(1).ToArray());
             if (result == 0)
             {
                 Console.WriteLine("Files written:");
-                foreach (string written in Directory.GetFiles(Path.GetDirectoryName(file)).Where(f => File.GetLastWriteTime(f) >= start).OrderBy(f => f))
+                foreach (string written in Directory.GetFiles(folder).Where(f => !before.ContainsKey(f) || before[f] != File.GetLastWriteTimeUtc(f)).OrderBy(f => f))
                 {
                     Console.WriteLine("  " + written);
                 }
