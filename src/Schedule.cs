@@ -101,7 +101,7 @@ namespace TDMSLibrary2DSoC
             {
                 foreach (Task b in tasks)
                 {
-                    bool conflict = a.island == b.island && a.Vk[a.selectedV - 1] != b.Vk[b.selectedV - 1];
+                    bool conflict = a.island == b.island && a.selectedV != b.selectedV;
                     concurrency[a.taskID, b.taskID] = conflict ? 0 : 1;
                 }
             }

@@ -129,11 +129,13 @@ namespace TDMSLibrary2DSoC.Tests
             List<pMeasurementSet> powerFP = new List<pMeasurementSet>();
             Assert.Equal("OK", sc.checkPtraceSyntax(Path.Combine(dir, "soc1.ptrace"), Period, power)[0]);
             Assert.Equal("OK", sc.checkPtraceSyntaxFP(Path.Combine(dir, "soc1.ptrace"), Period, powerFP)[0]);
+            Assert.Equal(4, power.Count);
             Assert.Equal(power.Count, powerFP.Count);
             List<tMeasurementSet> temperature = new List<tMeasurementSet>();
             List<tMeasurementSet> temperatureFP = new List<tMeasurementSet>();
             Assert.Equal("OK", sc.checkTtraceSyntax(Path.Combine(dir, "soc1_onerun.ttrace"), Period, temperature)[0]);
             Assert.Equal("OK", sc.checkTtraceSyntaxFP(Path.Combine(dir, "soc1_onerun.ttrace"), Period, temperatureFP)[0]);
+            Assert.Equal(4, temperature.Count);
             Assert.Equal(temperature.Count, temperatureFP.Count);
 
             List<cRectangle> floorplan = new List<cRectangle>();
