@@ -15,14 +15,14 @@ namespace TDMSLibrary2DSoC.Tests
     [Collection("Example")]
     public class ExampleTests
     {
-        static string Run(params string[] args)
+        static string Run(int expected, params string[] args)
         {
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();
             Console.SetOut(output);
             try
             {
-                Assert.Equal(0, TDMSExample.Program.Main(args));
+                Assert.Equal(expected, TDMSExample.Program.Main(args));
             }
             finally
             {
@@ -42,7 +42,7 @@ namespace TDMSLibrary2DSoC.Tests
                 File.Copy(file, Path.Combine(run, Path.GetFileName(file)));
             }
             Data.CopyHotspot(run);
-            string output = Run(Path.Combine(run, "soc1.init2D"), Path.Combine(run, "alu.cdf"), Path.Combine(run, "fpu.cdf"), Path.Combine(run, "dma.cdf"));
+            string output = Run(0, Path.Combine(run, "soc1.init2D"), Path.Combine(run, "alu.cdf"), Path.Combine(run, "fpu.cdf"), Path.Combine(run, "dma.cdf"));
             Assert.Contains("CDF:IPCORES:OK", output);
             Assert.Contains(Path.Combine(run, "soc1.tam"), output);
             return run;
@@ -54,7 +54,7 @@ namespace TDMSLibrary2DSoC.Tests
         public void SetupThenConfiguration(string config)
         {
             string run = Setup();
-            string output = Run(Path.Combine(run, config));
+            string output = Run(0, Path.Combine(run, config));
             Assert.Contains("Schedule time: ", output);
             foreach (string written in new[] { "soc1_Grd.r2d", "soc1_Grd2D.tex", "soc1_Grd2D.log", "soc1.ptrace", "soc1.ttotal2D", "soc1_RegSched_soc1.v2d" })
             {
@@ -67,13 +67,7 @@ namespace TDMSLibrary2DSoC.Tests
         {
             string run = Setup();
             Data.Replace(Path.Combine(run, "soc1.c2d"), "Binheight=100000000", "Binheight=");
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            int result = TDMSExample.Program.Main(new[] { Path.Combine(run, "soc1.c2d") });
-            Console.SetOut(console);
-            Assert.Equal(1, result);
-            Assert.Contains("Binheight:No value.", output.ToString());
+            Assert.Contains("Binheight:No value.", Run(1, Path.Combine(run, "soc1.c2d")));
             Assert.False(File.Exists(Path.Combine(run, "soc1_Grd.r2d")));
         }
     }
