@@ -27,7 +27,7 @@ namespace TDMSExample
             string file = Path.GetFullPath(args[0]);
             string folder = Path.GetDirectoryName(file);
             Dictionary<string, DateTime> before = Directory.GetFiles(folder).ToDictionary(f => f, File.GetLastWriteTimeUtc);
-            int result = Path.GetExtension(file) == ".c2d" ? Schedule(file) : Derive(file, args.Skip(1).Select(Path.GetFullPath).ToArray(), args.Skip(1).ToArray());
+            int result = Path.GetExtension(file) == ".c2d" ? Schedule(file) : Derive(file, args.Skip(1).ToArray());
             if (result == 0)
             {
                 Console.WriteLine("Files written:");
@@ -52,7 +52,7 @@ namespace TDMSExample
         /// Checks the setup and core data files, then derives the SoC beside the setup file. A
         /// "hotspot" folder there with the floorplanner lays out the floorplan.
         /// </summary>
-        static int Derive(string init2D, string[] coreFiles, string[] names)
+        static int Derive(string init2D, string[] names)
         {
             string soc = Path.ChangeExtension(init2D, ".soc");
             string hotspot = Path.Combine(Path.GetDirectoryName(init2D), "hotspot");
@@ -60,6 +60,7 @@ namespace TDMSExample
             string[] parameters = { "WIN", "false", floorplan.ToString().ToLower(), "318.15", "2", "false" };
             bool defaults = names.Length == 1 && names[0] == "Default";
             createSoC cs = new createSoC();
+            string[] coreFiles = defaults ? new string[0] : names.Select(Path.GetFullPath).ToArray();
             cs.CoreDataFiles = defaults ? names : coreFiles;
 
             SyntaxChecker sc = new SyntaxChecker();
@@ -73,7 +74,7 @@ namespace TDMSExample
             {
                 return 1;
             }
-            foreach (string cdf in defaults ? new string[0] : coreFiles)
+            foreach (string cdf in coreFiles)
             {
                 sc.checkCoreDataFileSyntax(cdf, soc);
                 if (Failed(sc.SCResults.COREDATAMESSAGES))
