@@ -152,11 +152,14 @@ namespace TDMSExample
 
             if (thermalEnable)
             {
-                foreach (ProcessStartInfo info in parameters[0] == "WSL" ? soc.hotspot.InstantTemperatureWSL() : soc.hotspot.InstantTemperatureWFP())
+                // Built after the schedule, so that it samples at the period in the timescale.txt
+                // that the schedule wrote.
+                hotspotConf2D thermal = new hotspotConf2D(soc.SOCfile, hotspot, parameters);
+                foreach (ProcessStartInfo info in parameters[0] == "WSL" ? thermal.InstantTemperatureWSL() : thermal.InstantTemperatureWFP())
                 {
                     Process.Start(info).WaitForExit();
                 }
-                soc.hotspot.WriteSoCTtotalFile(soc.SOCfile, parameters[3]);
+                thermal.WriteSoCTtotalFile(soc.SOCfile, parameters[3]);
             }
             return 0;
         }

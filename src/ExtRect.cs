@@ -173,6 +173,13 @@ namespace TDMSLibrary2DSoC
                 FIndex++;
                 setsFQ(FIndex);
             }
+            if (use_power_intervals)
+            {
+                for (int j = 0; j < task.Pik.GetLength(2); j++)
+                {
+                    pik[j] = task.Pik[this.sFQ, sV - 1, j];
+                }
+            }
 
             //Power Limitation
             if (power_limit.Length > 1)

@@ -724,7 +724,8 @@ namespace TDMSLibrary2DSoC
             coreName = n;
             Lib = l;
             // The factor is applied once here, at construction. The given frame, time and power
-            // objects come back modified, so build fresh ones for each core.
+            // objects come back modified, so build fresh ones for each core, and a copy of a
+            // built core takes new coreFactor().
             Frame = ApplyAreaFactor(r, cf.A); //To apply area factor
             TDMFQ = f;
             VoltageLevels = v;

@@ -474,7 +474,7 @@ namespace TDMSLibrary2DSoC
 
             // Group numbers are looked up by name below, so the named group must match the
             // parameter name passed in.
-            string regPattern = @"(?<" + group + @">{^m$|^cm$|^mm$|^um$|^nm$|^V$|^mV$|^uV$|^GHz$|^MHz$|^KHz$|^Hz$|^s$|^ms$|^us$|^ns$|^ps$|^KW$|^W$|^mW$|^uW$|^nW$)";
+            string regPattern = @"(?<" + group + @">^m$|^cm$|^mm$|^um$|^nm$|^V$|^mV$|^uV$|^GHz$|^MHz$|^KHz$|^Hz$|^s$|^ms$|^us$|^ns$|^ps$|^KW$|^W$|^mW$|^uW$|^nW$)";
             Regex rgx = new Regex(regPattern);
             input = input.Trim().Replace(" ", "").Replace("\t", "").Split('#')[0];
 

@@ -801,6 +801,7 @@ namespace TDMSLibrary2DSoC
                             bestNode.r.x = freeRectPerBus[i].r.x;
                             bestNode.r.y = freeRectPerBus[i].r.y;
                             bestNode.setsFQ(taskrect.sFQ);
+                            bestNode.setsV(taskrect.sV);
                             bestNode.setspk(taskrect.spk);
                             bestNode.setfk(taskrect.fk);
                             bestNode.setpk(taskrect.pk);
@@ -2165,10 +2166,10 @@ namespace TDMSLibrary2DSoC
 
 
 
-                            // The returned flag is not read here. The call matters only for
-                            // extending the height by SR.
-                            FRcheckForSR(usedRectangles, unplacedRect, (binHeight - unplacedRect.r.y), concurrency);
-                            if (power_enable)
+                            // The call extends the height by SR. With settling times on, an SR
+                            // conflict rejects the candidate, as in GreedyPlaceRemainedRectanglesUI.
+                            bool includeFR = FRcheckForSR(usedRectangles, unplacedRect, (binHeight - unplacedRect.r.y), concurrency) && includeSR;
+                            if (!includeFR && power_enable)
                             {
                                 if (use_power_intervals)
                                 {
@@ -2181,7 +2182,7 @@ namespace TDMSLibrary2DSoC
                                         newUsedRectangles.Add(unplacedRect);
                                 }
                             }
-                            else if (testfunction(usedRectangles, unplacedRect, newUsedRectanglesAR[l].taskid, concurrency))
+                            else if (!includeFR && testfunction(usedRectangles, unplacedRect, newUsedRectanglesAR[l].taskid, concurrency))
                                 newUsedRectangles.Add(unplacedRect);
                             positionScore++;
                         }
@@ -2329,8 +2330,15 @@ namespace TDMSLibrary2DSoC
                             {
                                 // With power enabled, the level comes from
                                 // testCorePowerLimitFunction and the slot is resized to that
-                                // level's width and height.
+                                // level's width and height, with that level's samples.
                                 unplacedRect.setsFQ(unplacedRect.testCorePowerLimitFunction(0, task, staticPower, power_limit, use_power_intervals, spower_enable));
+                                if (use_power_intervals)
+                                {
+                                    for (int j = 0; j < task.Pik.GetLength(2); j++)
+                                    {
+                                        unplacedRect.pik[j] = task.Pik[unplacedRect.sFQ, unplacedRect.sV - 1, j];
+                                    }
+                                }
 
                                 unplacedRect.r.height = unplacedRect.tk[unplacedRect.sFQ, unplacedRect.sV - 1];
                                 unplacedRect.r.width = unplacedRect.fk[unplacedRect.sFQ];

@@ -880,7 +880,7 @@ namespace TDMSLibrary2DSoC
                 if (allcores.Count > i)
                 {
                     //WF: wrapper included
-                    IPCORE core = new IPCORE(allcores[i].coreName, allcores[i].Lib, frame, allcores[i].Factor, allcores[i].TDMFQ, allcores[i].VoltageLevels, allcores[i].coreTestTime, allcores[i].coreStateRetention, allcores[i].coreTestDynamicPower, allcores[i].coreTestStaticPower, allcores[i].index, allcores[i].island, 0, allcores[i].coreWrapper);
+                    IPCORE core = new IPCORE(allcores[i].coreName, allcores[i].Lib, frame, new coreFactor(), allcores[i].TDMFQ, allcores[i].VoltageLevels, allcores[i].coreTestTime, allcores[i].coreStateRetention, allcores[i].coreTestDynamicPower, allcores[i].coreTestStaticPower, allcores[i].index, allcores[i].island, 0, allcores[i].coreWrapper);
                     flpcores.Add(core);
                 }
                 else
@@ -1416,7 +1416,7 @@ namespace TDMSLibrary2DSoC
                     {
                         bestNode = new IPCORE(newNode.coreName, newNode.Lib, new coreFrame(new Rect(freeRectangles[i].Frame.rect.xMin,
                             freeRectangles[i].Frame.rect.yMin, newNode.Frame.rect.width,
-                            newNode.Frame.rect.height), "m"), newNode.Factor, newNode.TDMFQ, newNode.VoltageLevels, newNode.coreTestTime, newNode.coreStateRetention, newNode.coreTestDynamicPower, newNode.coreTestStaticPower, newNode.index, newNode.island, newNode.layer, newNode.coreWrapper);
+                            newNode.Frame.rect.height), "m"), new coreFactor(), newNode.TDMFQ, newNode.VoltageLevels, newNode.coreTestTime, newNode.coreStateRetention, newNode.coreTestDynamicPower, newNode.coreTestStaticPower, newNode.index, newNode.island, newNode.layer, newNode.coreWrapper);
                         bestY = topSideY;
                         // bestX is truncated to int while the compared x stays float. Ties are
                         // therefore broken on whole units.
@@ -2000,7 +2000,7 @@ namespace TDMSLibrary2DSoC
                 // Cluster state from a failed pass does not carry over.
                 for (int i = 0; i < allcores.Count; i++)
                 {
-                    IPCORE core = new IPCORE(allcores[i].coreName, allcores[i].Lib, allcores[i].Frame, allcores[i].Factor, allcores[i].TDMFQ, allcores[i].VoltageLevels, allcores[i].coreTestTime, allcores[i].coreStateRetention, allcores[i].coreTestDynamicPower, allcores[i].coreTestStaticPower, allcores[i].index, allcores[i].island, allcores[i].layer, allcores[i].coreWrapper, allcores[i].coreTestLoad);
+                    IPCORE core = new IPCORE(allcores[i].coreName, allcores[i].Lib, allcores[i].Frame, new coreFactor(), allcores[i].TDMFQ, allcores[i].VoltageLevels, allcores[i].coreTestTime, allcores[i].coreStateRetention, allcores[i].coreTestDynamicPower, allcores[i].coreTestStaticPower, allcores[i].index, allcores[i].island, allcores[i].layer, allcores[i].coreWrapper, allcores[i].coreTestLoad);
                     buff.Add(core);
                 }
                 buses = new List<Cluster>();
@@ -2061,7 +2061,7 @@ namespace TDMSLibrary2DSoC
                 List<IPCORE> buff = new List<IPCORE>();
                 for (int i = 0; i < allcores.Count; i++)
                 {
-                    IPCORE core = new IPCORE(allcores[i].coreName, allcores[i].Lib, allcores[i].Frame, allcores[i].Factor, allcores[i].TDMFQ, allcores[i].VoltageLevels, allcores[i].coreTestTime, allcores[i].coreStateRetention, allcores[i].coreTestDynamicPower, allcores[i].coreTestStaticPower, allcores[i].index, allcores[i].island, allcores[i].layer, allcores[i].coreWrapper, allcores[i].coreTestLoad);
+                    IPCORE core = new IPCORE(allcores[i].coreName, allcores[i].Lib, allcores[i].Frame, new coreFactor(), allcores[i].TDMFQ, allcores[i].VoltageLevels, allcores[i].coreTestTime, allcores[i].coreStateRetention, allcores[i].coreTestDynamicPower, allcores[i].coreTestStaticPower, allcores[i].index, allcores[i].island, allcores[i].layer, allcores[i].coreWrapper, allcores[i].coreTestLoad);
                     buff.Add(core);
                 }
                 buses = new List<Cluster>();

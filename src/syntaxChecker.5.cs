@@ -914,10 +914,8 @@ namespace TDMSLibrary2DSoC
                                 {
                                     for (int j = 0; j < tempUnits.Length; j++)
                                     {
-                                        // The check stops at the first unit whose lookup gives
-                                        // null. Whether an unknown key returns null or throws
-                                        // depends on the type of unitsByAbrev.
-                                        if (soc2d.MU.unitsByAbrev[tempUnits[j]] == null)
+                                        // The check stops at the first unknown unit.
+                                        if (!soc2d.MU.unitsByAbrev.ContainsKey(tempUnits[j]))
                                         {
                                             fileErrors.Add("Units:Error:See example of accepted value->Units=nm,um,V,MHz,us,uW,um^2");
                                             unitsExist = false;

@@ -66,7 +66,7 @@ namespace TDMSLibrary2DSoC.Tests
         public void ConfigurationWithAMistake()
         {
             string run = Setup();
-            Data.Replace(Path.Combine(run, "soc1.c2d"), "Binheight=100000000", "Binheight=");
+            Data.Replace(Path.Combine(run, "soc1.c2d"), "Binheight=5000000", "Binheight=");
             Assert.Contains("Binheight:No value.", Run(1, Path.Combine(run, "soc1.c2d")));
             Assert.False(File.Exists(Path.Combine(run, "soc1_Grd.r2d")));
         }

@@ -12,7 +12,7 @@ namespace TDMSLibrary2DSoC.Tests
 
         static List<Task> RunGreedy(SoC2DConf soc, int enhance, float[] limit, bool produceRegSched = false, bool producePtrace = false, bool intervals = false)
         {
-            return new Greedy(soc, 100000000, enhance, limit, Period, true, false, true, produceRegSched, producePtrace, intervals, new string[0]).StartGreedy();
+            return new Greedy(soc, 5000000, enhance, limit, Period, true, false, true, produceRegSched, producePtrace, intervals, new string[0]).StartGreedy();
         }
 
         static void AssertResultFiles(string dir, List<Task> tasks)
@@ -68,7 +68,7 @@ namespace TDMSLibrary2DSoC.Tests
         {
             string dir = Data.Copy();
             SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
-            List<Task> tasks = new Annealing(soc, 3, 0.9, 100, 100000000, saImpl, rpImpl, soc.Plimit, Period,
+            List<Task> tasks = new Annealing(soc, 3, 0.9, 100, 5000000, saImpl, rpImpl, soc.Plimit, Period,
                 true, false, true, false, false, false, false, new string[0]).CLStartAnnealing(0);
             AssertResultFiles(dir, tasks);
         }

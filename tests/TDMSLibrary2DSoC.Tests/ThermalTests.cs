@@ -25,12 +25,13 @@ namespace TDMSLibrary2DSoC.Tests
             Data.Derive(dir, hotspot, parameters);
             SoC2DConf soc = Data.Load(dir, hotspot, parameters);
             soc.hotspot.setPowerFactor(powerFactor);
-            Assert.NotNull(new Greedy(soc, 100000000, 0, soc.Plimit, Period, true, true, true, false, true, false, new string[0]).StartGreedy());
-            foreach (ProcessStartInfo info in soc.hotspot.InstantTemperatureWFP())
+            Assert.NotNull(new Greedy(soc, 5000000, 0, soc.Plimit, Period, true, true, true, false, true, false, new string[0]).StartGreedy());
+            hotspotConf2D thermal = new hotspotConf2D(soc.SOCfile, hotspot, parameters);
+            foreach (ProcessStartInfo info in thermal.InstantTemperatureWFP())
             {
                 Data.Run(info);
             }
-            soc.hotspot.WriteSoCTtotalFile(soc.SOCfile, parameters[3]);
+            thermal.WriteSoCTtotalFile(soc.SOCfile, parameters[3]);
             return soc;
         }
 
