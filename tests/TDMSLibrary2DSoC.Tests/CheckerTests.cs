@@ -39,6 +39,10 @@ namespace TDMSLibrary2DSoC.Tests
             sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
             Assert.Equal(new[] { "coreA:OK", "Proceed:Syntax OK." }, sc.SCResults.COREDATAMESSAGES);
 
+            Data.Replace(cdf, "GEOMETRY: [ 0 0 400 300 ] : um", "GEOMETRY: [ 0 0 0.0004 0.0003 ] : m");
+            sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal(new[] { "coreA:OK", "Proceed:Syntax OK." }, sc.SCResults.COREDATAMESSAGES);
+
             Data.Replace(cdf, "(F2,V2) 600 ]", "(F2,V2) 600 (F3,V2) 700 ]");
             sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
             Assert.Equal("coreA:FAIL", sc.SCResults.COREDATAMESSAGES[0]);
@@ -88,6 +92,12 @@ namespace TDMSLibrary2DSoC.Tests
             sc.checkHotspotParameters(Path.Combine(dir, "soc1.soc"), false, "", true, "318.15", false, true);
             Assert.Equal("HOTSPOT:OK", sc.SCResults.HOTSPOTMESSAGES[0]);
             Assert.Equal("true", sc.SCResults.HOTSPOTPARAMETERS[5]);
+
+            Data.Replace(config, "Units=nm,um,V,MHz,us,uW,um^2", "Units=nm,um,V,MHz,us,uW,mm^3");
+            sc = new SyntaxChecker();
+            sc.checkConfigSyntax(config, new createSoC());
+            Assert.Equal("soc1:FAIL", sc.SCResults.CONFIGMESSAGES[0]);
+            Assert.Contains("Units:See example of accepted value->Units=nm,um,V,MHz,us,uW,um^2", sc.SCResults.CONFIGMESSAGES);
 
             Data.Replace(config, "Method=GRD", "Method=");
             sc = new SyntaxChecker();

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using TDMSLibrary2DSoC;
+using Xunit;
 
 namespace TDMSLibrary2DSoC.Tests
 {
@@ -26,11 +27,14 @@ namespace TDMSLibrary2DSoC.Tests
             }
         }
 
-        public static string Copy()
+        /// <summary>
+        /// Copies the files of tests/data, or of the set of inputs in its folder of that name.
+        /// </summary>
+        public static string Copy(string set = "")
         {
             string dir = Path.Combine(Path.GetTempPath(), "tdms-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            foreach (string file in Directory.GetFiles(Path.Combine(Root, "tests", "data")))
+            foreach (string file in Directory.GetFiles(Path.Combine(Root, "tests", "data", set)))
             {
                 File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
             }
@@ -87,6 +91,27 @@ namespace TDMSLibrary2DSoC.Tests
         public static SoC2DConf Load(string dir, string hotspot, string[] parameters)
         {
             return new SoC2DConf(Path.Combine(dir, "soc1.soc"), Path.Combine(dir, "soc1.tam"), hotspot, parameters, true, true, true, true, null);
+        }
+
+        /// <summary>
+        /// Runs the call with the console captured and returns what it printed. A call that has
+        /// not ended within the time limit fails the test instead of stalling the run.
+        /// </summary>
+        public static string Printed(Action call, int seconds = 60)
+        {
+            TextWriter console = Console.Out;
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                System.Threading.Tasks.Task run = System.Threading.Tasks.Task.Run(call);
+                Assert.True(run.Wait(TimeSpan.FromSeconds(seconds)), "Still running after " + seconds + " s.");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
         }
 
         public static void Replace(string file, string oldText, string newText)

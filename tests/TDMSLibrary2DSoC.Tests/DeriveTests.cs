@@ -32,6 +32,21 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Contains("BUS:\t\t\t\t[ B1 B2 ]", File.ReadAllLines(Path.Combine(dir, "soc1.tam")));
         }
 
+        [Theory]
+        [InlineData("false")]
+        [InlineData("true")]
+        public void FactorsApplyOnce(string floorplan)
+        {
+            string dir = Data.Copy();
+            Data.Replace(Path.Combine(dir, "coreC.cdf"), "FACTOR: [ (A) 1 (T) 1 (P) 1 (SP) 1 ]", "FACTOR: [ (A) 2 (T) 2 (P) 2 (SP) 3 ]");
+            Data.Derive(dir, Data.CopyHotspot(dir), new[] { "WIN", "false", floorplan, "318.15", "2", "false" });
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "soc1.soc"));
+            Assert.Contains("(C4,F1,V1) 100 ", lines.Single(l => l.StartsWith("TI_TIME:")));
+            Assert.Contains("(C4,F1,V1) 75000 ", lines.Single(l => l.StartsWith("P_CORE:")));
+            Assert.Contains("(C4,F1,V1) 2000 ", lines.Single(l => l.StartsWith("SP_CORE:")));
+            Assert.Contains("Island 2 Surface: 22500um^2", File.ReadAllLines(Path.Combine(dir, "soc1.soc_estimate_fp.txt")));
+        }
+
         [Fact]
         public void DeriveFromDefaultCores()
         {

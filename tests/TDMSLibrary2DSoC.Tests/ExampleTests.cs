@@ -4,31 +4,26 @@ using Xunit;
 
 namespace TDMSLibrary2DSoC.Tests
 {
-    [CollectionDefinition("Example", DisableParallelization = true)]
-    public class ExampleCollection
+    /// <summary>
+    /// Tests that capture the console run alone.
+    /// </summary>
+    [CollectionDefinition("Console", DisableParallelization = true)]
+    public class ConsoleCollection
     {
     }
 
     /// <summary>
     /// Runs the example on a copy of its data, laid out as the README lays it out.
     /// </summary>
-    [Collection("Example")]
+    [Collection("Console")]
     public class ExampleTests
     {
         static string Run(int expected, params string[] args)
         {
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
-                Assert.Equal(expected, TDMSExample.Program.Main(args));
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
+            int result = 0;
+            string output = Data.Printed(() => result = TDMSExample.Program.Main(args));
+            Assert.Equal(expected, result);
+            return output;
         }
 
         static string Setup()
@@ -60,6 +55,8 @@ namespace TDMSLibrary2DSoC.Tests
             {
                 Assert.Contains(Path.Combine(run, written), output);
             }
+            // The thermal run samples at the schedule's PtracePeriod, 10 us, from the first run on.
+            Assert.Contains("-sampling_intvl \t1E-05", File.ReadAllText(Path.Combine(run, "hotspot", "hotspot.config")));
         }
 
         [Fact]

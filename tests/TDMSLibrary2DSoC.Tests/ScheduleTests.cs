@@ -6,6 +6,7 @@ using Xunit;
 
 namespace TDMSLibrary2DSoC.Tests
 {
+    [Collection("Console")]
     public class ScheduleTests
     {
         static readonly TimeScale Period = new TimeScale(10, "us");
@@ -60,17 +61,37 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.DoesNotContain(tasks, t => t.core == 4 && t.selectedV == 2);
         }
 
+        /// <summary>
+        /// Anneals chip2 (three islands, settling times, per-island budgets) with each SAImpl
+        /// (Enhanced 1, Normal 2, Fast 3) and RPImpl (BestAreaFit 0, BottomLeftRule 1), with and
+        /// without power intervals. Enhanced packs greedily whatever the RPImpl, and Normal and
+        /// Fast pack alike, so these cases take every packing. Each run must end, print nothing
+        /// from its power checks and keep each island's budget in the totals it writes.
+        /// </summary>
         [Theory]
-        [InlineData(1, 0)]
-        [InlineData(2, 0)]
-        [InlineData(3, 1)]
-        public void AnnealingSchedule(int saImpl, int rpImpl)
+        [InlineData(1, 0, false)]
+        [InlineData(2, 0, false)]
+        [InlineData(3, 1, false)]
+        [InlineData(1, 0, true)]
+        [InlineData(2, 0, true)]
+        [InlineData(3, 1, true)]
+        public void AnnealingSchedule(int saImpl, int rpImpl, bool intervals)
         {
-            string dir = Data.Copy();
-            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
-            List<Task> tasks = new Annealing(soc, 3, 0.9, 100, 5000000, saImpl, rpImpl, soc.Plimit, Period,
-                true, false, true, false, false, false, false, new string[0]).CLStartAnnealing(0);
-            AssertResultFiles(dir, tasks);
+            string dir = Data.Copy("chip2");
+            SoC2DConf soc = new SoC2DConf(Path.Combine(dir, "chip2.soc"), Path.Combine(dir, "chip2.tam"), "", Data.NoThermal, true, false, true, true, null);
+            Annealing annealing = new Annealing(soc, 2, 0.9, 100, 5000000, saImpl, rpImpl, soc.Plimit, new TimeScale(50, "us"),
+                true, false, true, false, false, true, intervals, new string[0]);
+            annealing.rnd = new System.Random(1);
+            List<Task> tasks = null;
+            string output = Data.Printed(() => tasks = annealing.CLStartAnnealing(0));
+            Assert.All(output.Split('\n'), l => Assert.Matches(@"^(Lower Bound|\[SA\]|Static Power|------END|There are no available data to run hotspot|\s*$)", l));
+            Assert.Equal(10, tasks.Count);
+            Assert.Equal("OK", new SyntaxChecker().CheckTestsFromFile(Path.Combine(dir, "chip2_Grd.r2d"))[0]);
+            foreach (string line in File.ReadAllLines(Path.Combine(dir, "chip2.ptotal2D")))
+            {
+                float[] totals = line.Split('\t').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                Assert.All(soc.I, i => Assert.True(totals[i - 1] * 1000000 <= soc.Plimit[i - 1] + 1, line));
+            }
         }
 
         [Fact]
