@@ -117,7 +117,7 @@ namespace TDMSLibrary2DSoC
             pik = new float[pikTask.GetLength(2)];
             for (int k = 0; k < pikTask.GetLength(2); k++)
             {
-                pik[k] = pikTask[sFQ - 1, sV - 1, k];
+                pik[k] = pikTask[sFQ, sV - 1, k];
             }
         }
         public void setpik(float[] pik)
@@ -175,10 +175,7 @@ namespace TDMSLibrary2DSoC
             }
             if (use_power_intervals)
             {
-                for (int j = 0; j < task.Pik.GetLength(2); j++)
-                {
-                    pik[j] = task.Pik[this.sFQ, sV - 1, j];
-                }
+                setpikfromTask(task.Pik);
             }
 
             //Power Limitation

@@ -2334,10 +2334,7 @@ namespace TDMSLibrary2DSoC
                                 unplacedRect.setsFQ(unplacedRect.testCorePowerLimitFunction(0, task, staticPower, power_limit, use_power_intervals, spower_enable));
                                 if (use_power_intervals)
                                 {
-                                    for (int j = 0; j < task.Pik.GetLength(2); j++)
-                                    {
-                                        unplacedRect.pik[j] = task.Pik[unplacedRect.sFQ, unplacedRect.sV - 1, j];
-                                    }
+                                    unplacedRect.setpikfromTask(task.Pik);
                                 }
 
                                 unplacedRect.r.height = unplacedRect.tk[unplacedRect.sFQ, unplacedRect.sV - 1];
