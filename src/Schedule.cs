@@ -9,9 +9,9 @@ namespace TDMSLibrary2DSoC
     /// limit, the concurrency of islands and the bus packing. The packing is chosen by algorithm:
     /// 0 and 1 (GRDImpl Normal/Enhanced, and SAImpl Enhanced) use the greedy insert, which picks
     /// each task's frequency itself, with enhance = algorithm; 2 and 3 (SAImpl Normal/Fast) keep
-    /// the frequencies annealing chose and use NormalInsert with the RPImpl heuristic in
-    /// binalgorithm (BestAreaFit 0, BottomLeftRule 1, ContactPoint 2, BestLongSideFit 3,
-    /// BestShortSideFit 4).
+    /// the frequencies annealing chose and pack with the RPImpl heuristic in binalgorithm
+    /// (BestAreaFit 0, BottomLeftRule 1, ContactPoint 2, BestLongSideFit 3, BestShortSideFit 4):
+    /// Normal through NormalInsert, Fast by placing the tasks in order through DirectInsert.
     /// </summary>
     public class Schedule
     {
@@ -117,7 +117,24 @@ namespace TDMSLibrary2DSoC
             TaskPacking bin = new TaskPacking(soc.ATEF * soc.BusNum, binheight, soc.ATEF, soc.BusNum, extra, soc.FQ, power_limit, spower, power_enable, includeSR, use_power_intervals);
             List<ExtRect> rects = tasks.Select(p => new ExtRect(p)).ToList();
             List<ExtRect> placed = new List<ExtRect>();
-            if (algorithm > 1)
+            if (algorithm == 3)
+            {
+                int positionScore = 0;
+                while (rects.Count > 0)
+                {
+                    if (bin.DirectInsert(rects[0], heuristics[binalgorithm]).r.height == 0)
+                    {
+                        bin.DirectPlaceRemainedRectangles(rects, positionScore);
+                        positionScore++;
+                    }
+                    else
+                    {
+                        rects.RemoveAt(0);
+                        positionScore = 0;
+                    }
+                }
+            }
+            else if (algorithm > 1)
             {
                 bin.NormalInsert(rects, placed, heuristics[binalgorithm]);
             }

@@ -64,9 +64,10 @@ namespace TDMSLibrary2DSoC.Tests
         /// <summary>
         /// Anneals chip2 (three islands, settling times, per-island budgets) with each SAImpl
         /// (Enhanced 1, Normal 2, Fast 3) and RPImpl (BestAreaFit 0, BottomLeftRule 1), with and
-        /// without power intervals. Enhanced packs greedily whatever the RPImpl, and Normal and
-        /// Fast pack alike, so these cases take every packing. Each run must end, print nothing
-        /// from its power checks and keep each island's budget in the totals it writes.
+        /// without power intervals. Enhanced packs greedily whatever the RPImpl, Normal through
+        /// NormalInsert and Fast through DirectInsert, so these cases take every packing. Each run
+        /// must end, print nothing from its power checks and keep each island's budget in the
+        /// totals it writes.
         /// </summary>
         [Theory]
         [InlineData(1, 0, false)]
