@@ -67,7 +67,7 @@ namespace TDMSLibrary2DSoC
             this.producePtrace = producePtrace;
             this.use_power_intervals = use_power_intervals;
 
-            for (int k = 0; k < loadedunits.Length; k++)
+            for (int k = 0; loadedunits != null && k < loadedunits.Length; k++)
             {
                 if (loadedunits != null)
                 {
@@ -170,6 +170,7 @@ namespace TDMSLibrary2DSoC
                         else
                         {
                             Console.WriteLine("Cannot hold frequency limit. Please increase it!");
+                            cond = false;
                         }
                     }
                     else
@@ -216,6 +217,7 @@ namespace TDMSLibrary2DSoC
                                     else
                                     {
                                         Console.WriteLine("Cannot hold power limit. Please increase it!");
+                                        cond1 = false;
                                     }
                                 }
                                 else
@@ -252,7 +254,7 @@ namespace TDMSLibrary2DSoC
                                     else
                                     {
                                         Console.WriteLine("Cannot hold power limit. Please increase it!");
-
+                                        cond2 = false;
                                     }
                                 }
                                 else
@@ -303,6 +305,7 @@ namespace TDMSLibrary2DSoC
                                     else
                                     {
                                         Console.WriteLine("Cannot hold power limit. Please increase it!");
+                                        cond1 = false;
                                     }
                                 }
                                 else
@@ -342,7 +345,7 @@ namespace TDMSLibrary2DSoC
                                     else
                                     {
                                         Console.WriteLine("Cannot hold power limit. Please increase it!");
-
+                                        cond2 = false;
                                     }
                                 }
                                 else
@@ -442,11 +445,12 @@ namespace TDMSLibrary2DSoC
                     //HAPPENS IF DELTA <0 Time is absolutely better
                     if (delta < 0)
                     {
-                        // On an improvement, the candidate is adopted and its packing is kept as
-                        // bestBin.
+                        // On an improvement, the candidate is adopted, and its packing is kept as
+                        // bestBin when it beats every packing kept so far.
                         assign(C0, B);
                         currentTime = delta + currentTime;
-                        bestBin = B0;
+                        if (bestBin == null || B0.bestTime() < bestBin.bestTime())
+                            bestBin = B0;
 
                         etime = String.Format("{0}:ms", stw.Elapsed.TotalMilliseconds);
 
@@ -463,9 +467,7 @@ namespace TDMSLibrary2DSoC
                         if (rnd.NextDouble() < Math.Exp(-delta / currentT))
                         {
                             assign(C0, B);
-                            // bestBin is not updated here. It therefore holds the last packing
-                            // that beat the current time, which is not necessarily the lowest
-                            // seen.
+                            // bestBin is not updated here, so it keeps the lowest time seen.
                             currentTime = delta + currentTime;
                         }
                     }

@@ -156,7 +156,7 @@ namespace TDMSLibrary2DSoC
 
         /// <summary>
         /// Starting at currentFindex, finds the first frequency index that meets Fmax and the power
-        /// limit, and returns it. sFQ is set back to its value on entry, and pik is reloaded for
+        /// limit, and returns it, or the last index when none does. sFQ is set back to its value on entry, and pik is reloaded for
         /// that index when use_power_intervals is set.
         /// </summary>
         public int testCorePowerLimitFunction(int currentFindex, Task task, float[,] staticPower, float[] power_limit, bool use_power_intervals, bool spower_enable)
@@ -168,7 +168,7 @@ namespace TDMSLibrary2DSoC
             setsFQ(FIndex);
 
             //corrections regarding the FQ
-            while (fk[FIndex] > Fmax)
+            while (fk[FIndex] > Fmax && FIndex + 1 < fk.Length)
             {
                 FIndex++;
                 setsFQ(FIndex);
@@ -200,9 +200,10 @@ namespace TDMSLibrary2DSoC
 
                     while (M > power_limit[this.island - 1])
                     {
-                        if (FIndex + 1 > fk.Length)
+                        if (FIndex + 1 >= fk.Length)
                         {
                             Console.WriteLine("Cannot hold power limit. Please increase it!");
+                            break;
                         }
                         else
                         {
@@ -236,9 +237,10 @@ namespace TDMSLibrary2DSoC
 
                     while (M > power_limit[this.island - 1])
                     {
-                        if (FIndex + 1 > fk.Length)
+                        if (FIndex + 1 >= fk.Length)
                         {
                             Console.WriteLine("Cannot hold power limit. Please increase it!");
+                            break;
                         }
                         else
                         {
@@ -298,9 +300,10 @@ namespace TDMSLibrary2DSoC
 
                     while (M > power_limit[0])
                     {
-                        if (FIndex + 1 > fk.Length)
+                        if (FIndex + 1 >= fk.Length)
                         {
                             Console.WriteLine("Cannot hold power limit. Please increase it!");
+                            break;
                         }
                         else
                         {
@@ -333,9 +336,10 @@ namespace TDMSLibrary2DSoC
                     }
                     while (M > power_limit[0])
                     {
-                        if (FIndex + 1 > fk.Length)
+                        if (FIndex + 1 >= fk.Length)
                         {
                             Console.WriteLine("Cannot hold power limit. Please increase it!");
+                            break;
                         }
                         else
                         {

@@ -51,7 +51,7 @@ namespace TDMSLibrary2DSoC
             this.use_power_intervals = use_power_intervals;
             this.produceRegSched = produceRegSched;
 
-            for (int k = 0; k < loadedunits.Length; k++)
+            for (int k = 0; loadedunits != null && k < loadedunits.Length; k++)
             {
                 if (loadedunits != null)
                 {

@@ -97,9 +97,9 @@ namespace TDMSLibrary2DSoC
             this.SR = new float[soc.V.Length];
             for (int i = 0; i < soc.V.Length; i++)
             {
-                // Every entry is filled from the selected voltage only, so all of SR holds the
-                // same value. soc.V values are 1-based row numbers into soc.SR.
-                this.SR[i] = soc.SR[soc.V[selectedV - 1] - 1, coreIndex];
+                // Each entry holds its own voltage's value. soc.V values are 1-based row numbers
+                // into soc.SR.
+                this.SR[i] = soc.SR[soc.V[i] - 1, coreIndex];
             }
 
             this.Fk = new float[soc.FQ.Length];
@@ -229,7 +229,7 @@ namespace TDMSLibrary2DSoC
             this.SR = new float[soc.V.Length];
             for (int i = 0; i < soc.V.Length; i++)
             {
-                this.SR[i] = soc.SR[soc.V[selectedV - 1] - 1, coreIndex];
+                this.SR[i] = soc.SR[soc.V[i] - 1, coreIndex];
             }
 
             this.Fk = new float[soc.FQ.Length];
@@ -267,7 +267,7 @@ namespace TDMSLibrary2DSoC
                 //Go into power array folder and find names
                 ReadWriteTextFile readTXT = new ReadWriteTextFile();
                 string path = "";
-                string[] power_content = new string[1];
+                string[] power_content = new string[0];
                 List<string> timestamps_power = new List<string>();
                 //Check if file exists, then write a timescale and proceed
                 //Or do nothing
@@ -317,9 +317,8 @@ namespace TDMSLibrary2DSoC
                 power_content = new string[1];
 
                 // The first kept line is skipped, so the third dimension holds one slot per
-                // remaining line. If no trace file was found, the list is empty and the size
-                // becomes -1, which makes the allocation throw.
-                this.Pik = new float[soc.FQ.Length, soc.V.Length, timestamps_power.Count - 1];
+                // remaining line. If no trace file was found, the list is empty and so is Pik.
+                this.Pik = new float[soc.FQ.Length, soc.V.Length, Math.Max(timestamps_power.Count - 1, 0)];
                 //First dimension is frequency
                 //Second dimension is voltage
                 for (int i = 0; i < this.Pik.GetLength(0); i++)

@@ -304,11 +304,11 @@ namespace TDMSLibrary2DSoC
                         if (positionScore >= freeRectangles.Count)
                         {
                             positionScore = 0;
-                            // Only the two greedy heuristics have a fallback. For any other method
-                            // the loop just keeps advancing positionScore.
+                            // GreedyMinF has its own fallback. Every other method rebuilds the free
+                            // list as Greedy does.
                             if (method == FreeRectChoiceHeuristic.GreedyMinF)
                                 GreedyMinFPlaceRemainedRectanglesUI(input, rects, RectsPerBus, limit);
-                            if (method == FreeRectChoiceHeuristic.Greedy)
+                            else
                                 GreedyPlaceRemainedRectanglesUI(input, rects, RectsPerBus, limit);
                                 
                         }
@@ -1178,6 +1178,7 @@ namespace TDMSLibrary2DSoC
                                     bestNode.setspk(taskrect.spk);
                                     bestNode.settk(taskrect.tk);
                                     bestNode.setsFQ(fFQ);
+                                    bestNode.setsV(taskrect.sV);
                                     bestNode.setpik(taskrect.pik);
                                     bestNode.setsP_INTERVAL(taskrect.P_INTERVAL);
                                     bestNode.r.width = w;
@@ -1407,14 +1408,17 @@ namespace TDMSLibrary2DSoC
                         bestNode.r.x = freeRectPerBus[i].r.x;
                         bestNode.r.y = freeRectPerBus[i].r.y;
                         bestNode.setsFQ(taskrect.sFQ);
+                        bestNode.setsV(taskrect.sV);
                         bestNode.setfk(taskrect.fk);
                         bestNode.setpk(taskrect.pk);
+                        bestNode.setspk(taskrect.spk);
                         bestNode.setpik(taskrect.pik);
                         bestNode.setsP_INTERVAL(taskrect.P_INTERVAL);
                         bestNode.settk(taskrect.tk);
                         bestNode.SR = taskrect.SR;
                         bestNode.taskid = taskrect.taskid;
                         bestNode.bus = taskrect.bus;
+                        bestNode.island = taskrect.island;
                         bestNode.r.width = taskrect.r.width;
                         bestNode.r.height = taskrect.r.height;
                         bestContactScore = score;
@@ -1426,12 +1430,12 @@ namespace TDMSLibrary2DSoC
                         }
                         if (power_enable && use_power_intervals)
                         {
-                            if (!testfunctionPowerUsingIntervals(usedRectangles, bestNode, power_limit, bestNode.P_INTERVAL))
+                            if (testfunctionPowerUsingIntervals(usedRectangles, bestNode, power_limit, bestNode.P_INTERVAL))
                                 bestNode.r.height = 0;
                         }
                         if (power_enable && !use_power_intervals)
                         {
-                            if (!testfunctionPower(usedRectangles, bestNode, power_limit))
+                            if (testfunctionPower(usedRectangles, bestNode, power_limit))
                                 bestNode.r.height = 0;
                         }
                     }
@@ -1705,8 +1709,7 @@ namespace TDMSLibrary2DSoC
                             {
                                 // Static power is added once per island per slice, however many
                                 // rects of that island are active. Island numbers are 1-based, so
-                                // island 0 here throws, and the catch reports whatever exceeds
-                                // held so far.
+                                // island 0 here throws, and the catch reports the limit exceeded.
                                 if (isstated[affectedRects[i].island - 1] == 0)
                                 {
                                     stPower += staticPower[affectedRects[i].island - 1, affectedRects[i].sV - 1];
@@ -1739,9 +1742,9 @@ namespace TDMSLibrary2DSoC
             }
             catch (Exception e)
             {
-                // Any exception ends the check early. The result is whatever exceeds held at that
-                // point.
+                // Any exception ends the check early, and the candidate counts as over the limit.
                 System.Console.WriteLine(e.Message);
+                exceeds = true;
             }
             return exceeds;
         }
@@ -1837,8 +1840,8 @@ namespace TDMSLibrary2DSoC
                                 {
                                     // Without static power the raw sample is added unscaled and
                                     // with no length guard. An index past the end of pik throws,
-                                    // the catch below handles it, and the function returns
-                                    // whatever exceeds held so far.
+                                    // the catch below handles it, and the function reports the
+                                    // limit exceeded.
                                     localpower += affectedRects[k].pik[j - (int)Math.Truncate(affectedRects[k].r.yMin / period)];
                                 }
                             }
@@ -1885,6 +1888,7 @@ namespace TDMSLibrary2DSoC
             catch (Exception e)
             {
                 System.Console.WriteLine(e.Message);
+                exceeds = true;
             }
             return exceeds;
         }
@@ -2103,8 +2107,8 @@ namespace TDMSLibrary2DSoC
                             {
                                 if (use_power_intervals)
                                 {
-                                    int start = F.Length - 1;
-                                    while (unplacedRect.pik.Max() > power_limit[unplacedRect.island - 1])
+                                    int start = unplacedRect.sFQ;
+                                    while (unplacedRect.pik.Max() > power_limit[unplacedRect.island - 1] && start + 1 < F.Length)
                                     {
                                         start++;
                                         if (F[start] <= unplacedRect.Fmax)
@@ -2118,7 +2122,7 @@ namespace TDMSLibrary2DSoC
                                 else
                                 {
                                     int start = unplacedRect.sFQ;
-                                    while (unplacedRect.pk[unplacedRect.sFQ, unplacedRect.sV - 1] > power_limit[unplacedRect.island - 1])
+                                    while (unplacedRect.pk[unplacedRect.sFQ, unplacedRect.sV - 1] > power_limit[unplacedRect.island - 1] && start + 1 < F.Length)
                                     {
                                         start++;
                                         if (F[start] <= unplacedRect.Fmax)
@@ -2136,7 +2140,7 @@ namespace TDMSLibrary2DSoC
                                 if (use_power_intervals)
                                 {
                                     int start = unplacedRect.sFQ;
-                                    while (unplacedRect.pik.Max() > power_limit[0])
+                                    while (unplacedRect.pik.Max() > power_limit[0] && start + 1 < F.Length)
                                     {
                                         start++;
                                         if (F[start] <= unplacedRect.Fmax)
@@ -2150,7 +2154,7 @@ namespace TDMSLibrary2DSoC
                                 else
                                 {
                                     int start = unplacedRect.sFQ;
-                                    while (unplacedRect.pk[unplacedRect.sFQ, unplacedRect.sV - 1] > power_limit[0])
+                                    while (unplacedRect.pk[unplacedRect.sFQ, unplacedRect.sV - 1] > power_limit[0] && start + 1 < F.Length)
                                     {
                                         start++;
                                         if (F[start] <= unplacedRect.Fmax)
@@ -2920,7 +2924,7 @@ namespace TDMSLibrary2DSoC
                                         temp2.r.width = p.r.width;
                                         temp2.r.height = t.r.yMin - p.r.yMin;
                                     }
-                                    else if (t.r.yMin < p.r.yMin)
+                                    else
                                     {
                                         d.r.y = p.r.yMin;
                                         temp2.r.x = t.r.x;
@@ -2936,7 +2940,7 @@ namespace TDMSLibrary2DSoC
                                         temp1.r.width = t.r.width;
                                         temp1.r.height = t.r.yMax - p.r.yMax;
                                     }
-                                    else if (t.r.yMax < p.r.yMax)
+                                    else
                                     {
                                         d.r.height = t.r.yMax - d.r.yMin;
                                         temp1.r.x = p.r.x;

@@ -13,7 +13,7 @@ namespace TDMSLibrary2DSoC.Tests
 
         static List<Task> RunGreedy(SoC2DConf soc, int enhance, float[] limit, bool produceRegSched = false, bool producePtrace = false, bool intervals = false)
         {
-            return new Greedy(soc, 5000000, enhance, limit, Period, true, false, true, produceRegSched, producePtrace, intervals, new string[0]).StartGreedy();
+            return new Greedy(soc, 5000000, enhance, limit, Period, true, false, true, produceRegSched, producePtrace, intervals, null).StartGreedy();
         }
 
         static void AssertResultFiles(string dir, List<Task> tasks)
@@ -81,7 +81,7 @@ namespace TDMSLibrary2DSoC.Tests
             string dir = Data.Copy("chip2");
             SoC2DConf soc = new SoC2DConf(Path.Combine(dir, "chip2.soc"), Path.Combine(dir, "chip2.tam"), "", Data.NoThermal, true, false, true, true, null);
             Annealing annealing = new Annealing(soc, 2, 0.9, 100, 5000000, saImpl, rpImpl, soc.Plimit, new TimeScale(50, "us"),
-                true, false, true, false, false, true, intervals, new string[0]);
+                true, false, true, false, false, true, intervals, null);
             annealing.rnd = new System.Random(1);
             List<Task> tasks = null;
             string output = Data.Printed(() => tasks = annealing.CLStartAnnealing(0));
@@ -93,6 +93,57 @@ namespace TDMSLibrary2DSoC.Tests
                 float[] totals = line.Split('\t').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                 Assert.All(soc.I, i => Assert.True(totals[i - 1] * 1000000 <= soc.Plimit[i - 1] + 1, line));
             }
+        }
+
+        /// <summary>
+        /// An Fmax below every frequency, or a per-island or chip-wide power limit that no
+        /// frequency meets: the first constraint and the packer's probe stop at the last frequency
+        /// index and report it.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 2, false)]
+        [InlineData(true, 2, false)]
+        [InlineData(true, 2, true)]
+        [InlineData(true, 1, false)]
+        [InlineData(true, 1, true)]
+        public void LimitsThatNoFrequencyMeets(bool lowPower, int limits, bool intervals)
+        {
+            string dir = Data.Copy();
+            if (!lowPower)
+            {
+                Data.Replace(Path.Combine(dir, "soc1.soc"), "(I1,V1) 100 (I1,V2) 100", "(I1,V1) 10 (I1,V2) 10");
+            }
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            float[] limit = lowPower ? Enumerable.Repeat(1000f, limits).ToArray() : soc.Plimit;
+            Schedule sch = new Schedule(soc, 5000000, 0, 0, intervals, limit);
+            List<Task> tasks = null;
+            int probed = -1;
+            string output = Data.Printed(() =>
+            {
+                tasks = sch.getFirstConstraintFmax(sch.applyTaskID(sch.initTasks()));
+                Task task = new Task(0, 1, 0, soc, true);
+                probed = new ExtRect(task).testCorePowerLimitFunction(0, task, soc.spower, limit, intervals, true);
+            }, 20);
+            Assert.Contains(lowPower ? "Cannot hold power limit" : "Cannot hold frequency limit", output);
+            Assert.All(tasks.FindAll(t => lowPower || t.island == 1), t => Assert.Equal(soc.F.Length - 1, t.selectedFQ));
+            Assert.Equal(soc.F.Length - 1, probed);
+        }
+
+        /// <summary>
+        /// With more than 2000 free rects, two side by side that start together merge into one
+        /// wider rect over their common span, and the taller one's rest stays free above it.
+        /// </summary>
+        [Fact]
+        public void MergeFreeRects()
+        {
+            TaskPacking bin = new TaskPacking(200, 5000000, 100, 2, new int[1, 1], new float[] { 100 }, new float[] { 1 }, new float[1, 1], false, false, false);
+            List<ExtRect> free = Enumerable.Range(0, 1999).Select(i => new ExtRect(new UnityEngine.Rect(100, i * 10, 1, 5))).ToList();
+            free.Add(new ExtRect(new UnityEngine.Rect(0, 10, 50, 20)));
+            free.Add(new ExtRect(new UnityEngine.Rect(50, 10, 50, 40)));
+            bin.ReArrangefreeRects(free);
+            Assert.Contains(free, f => f.r.Equals(new UnityEngine.Rect(0, 10, 100, 20)));
+            Assert.Contains(free, f => f.r.Equals(new UnityEngine.Rect(50, 30, 50, 20)));
+            Assert.Equal(2001, free.Count);
         }
 
         [Fact]
@@ -138,6 +189,9 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Equal(new[] { "OK", "Proceed:OK" }, sc.checkPtraceSyntax(Path.Combine(dir, "soc1.ptrace"), new TimeScale(100, "us"), new List<pMeasurementSet>()));
             Assert.Equal("OK", sc.checkPtotalSyntax(File.ReadAllLines(Path.Combine(dir, "soc1.ptotal2D")), new TimeScale(100, "us"), new List<pMeasurementSet>())[0]);
 
+            File.Move(Path.Combine(dir, "coreA.cptrace"), Path.Combine(dir, "coreA.txt"));
+            Assert.Equal(0, new Task(0, 1, 0, soc, true).Pik.GetLength(2));
+            File.Move(Path.Combine(dir, "coreA.txt"), Path.Combine(dir, "coreA.cptrace"));
             File.AppendAllText(Path.Combine(dir, "coreA.cptrace"), "0.1\t0.2\t0.3\n");
             string[] result = sc.checkCPtraceSyntaxSimple(Path.Combine(dir, "coreA.cptrace"), new List<pMeasurementSet>());
             Assert.Equal(new[] { "Fail", "Error:Check syntax in .cptrace file (Line 18). " }, result.Take(2));
