@@ -601,9 +601,8 @@ namespace TDMSLibrary2DSoC
                     powerSerie = powerDataSet[i]
                 });
             }
-            // Ordinal-style string compare puts "C10" before "C2", so with more than ten series
-            // the order is not numeric.
-            data.Sort((pMeasurementSet m1, pMeasurementSet m2) => m1.coreId.CompareTo(m2.coreId));
+            // Sorted by the number after "C", so "C2" comes before "C10".
+            data.Sort((pMeasurementSet m1, pMeasurementSet m2) => int.Parse(m1.coreId.Substring(1)).CompareTo(int.Parse(m2.coreId.Substring(1))));
             return data;
         }
 
@@ -619,8 +618,8 @@ namespace TDMSLibrary2DSoC
                     thermalSerie = thermalDataSet[i]
                 });
             }
-            // Same text sort as GetPowerDataSet: "C10" comes before "C2".
-            data.Sort((tMeasurementSet m1, tMeasurementSet m2) => m1.coreId.CompareTo(m2.coreId));
+            // Same numeric sort as GetPowerDataSet.
+            data.Sort((tMeasurementSet m1, tMeasurementSet m2) => int.Parse(m1.coreId.Substring(1)).CompareTo(int.Parse(m2.coreId.Substring(1))));
             return data;
         }
         

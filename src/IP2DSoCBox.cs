@@ -173,8 +173,8 @@ namespace TDMSLibrary2DSoC
             
             string flpname = socname.Remove(socname.Length - 4) + ".flp";
           
-            // Any parse error stops reading silently, leaving CoreRect holding the cores read so
-            // far.
+            // Any parse error stops reading and is reported, leaving CoreRect holding the cores
+            // read so far.
             try
             {
                 this.CoreRect = new List<Rect>();
@@ -194,8 +194,9 @@ namespace TDMSLibrary2DSoC
                 
             }
           
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.WriteLine(e.Message);
             }
          
 
@@ -210,8 +211,8 @@ namespace TDMSLibrary2DSoC
             string icdname = socname.Remove(socname.Length - 4) + ".icd";
          
 
-            // Rows with more columns than lines overflow the matrix and end parsing silently,
-            // keeping the values already stored.
+            // Rows with more columns than lines overflow the matrix and end parsing with a
+            // message, keeping the values already stored.
             try
             {
                 String[] text = System.IO.File.ReadAllLines(icdname);
@@ -226,8 +227,9 @@ namespace TDMSLibrary2DSoC
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.WriteLine(e.Message);
             }
           
 

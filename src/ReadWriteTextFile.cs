@@ -16,7 +16,7 @@ namespace TDMSLibrary2DSoC
         /// </summary>
         public  void writeFile(String[] lines, String name)
         {
-            StreamWriter file = new StreamWriter(name);
+            using StreamWriter file = new StreamWriter(name);
             foreach (String line in lines)
             {
 
@@ -27,7 +27,7 @@ namespace TDMSLibrary2DSoC
 
         public  void writeFileFromList(List<String> lines, String name)
         {
-            StreamWriter file = new StreamWriter(name);
+            using StreamWriter file = new StreamWriter(name);
             foreach (String line in lines)
             {
                 
@@ -41,7 +41,7 @@ namespace TDMSLibrary2DSoC
         /// </summary>
         public  void AppendToFileFromList(List<String> lines, String name)
         {
-            StreamWriter file = new StreamWriter(name,true);
+            using StreamWriter file = new StreamWriter(name,true);
             foreach (String line in lines)
             {
                 

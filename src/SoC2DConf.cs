@@ -407,16 +407,13 @@ namespace TDMSLibrary2DSoC {
                         string stemp = thing1[2].Trim().Split('#')[0];
                         float Fmaxatefactor = Convert.ToSingle(mu.unitsByAbrev[stemp].c / mu.unitsByAbrev[baseunits[3]].c);
                         #endregion
-                        // The ATE frequency is parsed as an integer, and the unit factor is
-                        // converted to an integer. A factor below 0.5 (for example kHz to MHz
-                        // base) rounds to 0 and makes tatef 0.
-                        tatef = (int.Parse(thing1[1].Replace("\t", "")) * Convert.ToInt32(Fmaxatefactor));
+                        // The ATE frequency is parsed as an integer and scaled to the base unit.
+                        tatef = (int)(int.Parse(thing1[1].Replace("\t", "")) * Fmaxatefactor);
                     }
                     if (thing1[0] == "BUS") {
-                        // The bus count is the number of space-separated tokens inside the
-                        // brackets. Tabs are not replaced here, so tab-separated bus lists count
-                        // as one.
-                        uBus = rsost[t].Split('[')[1].Split(']')[0].Trim().Split(' ').Length;
+                        // The bus count is the number of space- or tab-separated tokens inside
+                        // the brackets.
+                        uBus = rsost[t].Split('[')[1].Split(']')[0].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Length;
                     }
                     if (thing1[0] == "BUS_ASSIGN") {
                         string[] i;
@@ -597,6 +594,7 @@ namespace TDMSLibrary2DSoC {
             #endregion
             // Picks the first frequency unit, in muArray order, under which no quantum falls below
             // 1 and at least one is below 1000. FQ is then rescaled into that unit.
+            string loadedFrequencyUnit = baseunits[3];
             foreach (MetricUnit mUnit in mu.muArray.ToList().FindAll(x => x.FREQUENCY == 1)) {
                 #region Converter to metric greater units
                 float F2baseunit = Convert.ToSingle(mu.unitsByAbrev[baseunits[3]].c / mUnit.c);
@@ -616,25 +614,28 @@ namespace TDMSLibrary2DSoC {
                 #endregion
             }
             for (int g = 0; g < FQ.Length; g++) {
-                // Assumes FQ and tatef are still in MHz, which holds only when baseunits[3]
-                // started as "MHz". The factor is then the MHz scale over the chosen unit's scale.
-                FQ[g] = FQ[g] * Convert.ToSingle(mu.unitsByAbrev["MHz"].c / mu.unitsByAbrev[baseunits[3]].c);
+                // FQ and tatef are in the loaded frequency unit. The factor is its scale over the
+                // chosen unit's scale.
+                FQ[g] = FQ[g] * Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c);
             }
-            // The factor is converted to an integer. If the chosen unit is larger than MHz, it
-            // rounds to 0 and ATEF becomes 0.
-            ATEF = tatef * Convert.ToInt32(mu.unitsByAbrev["MHz"].c / mu.unitsByAbrev[baseunits[3]].c);
+            // Fmax is compared with FQ, so it moves into the same unit.
+            for (int v = 0; v < Fmax.GetLength(0); v++) {
+                for (int g = 0; g < Fmax.GetLength(1); g++) {
+                    Fmax[v, g] = Fmax[v, g] * Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c);
+                }
+            }
+            ATEF = (int)(tatef * Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c));
             Loadstats();
         }
         /// <summary>
         /// Returns the largest, over cores, of the sum of test times at voltage index 0 (the lowest
-        /// level). The sum runs over the first V.Count() quanta, so it needs at least as many
-        /// quanta as voltage levels.
+        /// level) over all quanta.
         /// </summary>
         public float findLB () {
             LB = 0;
             for (int i = 0; i < C.Count(); i++) {
                 float temp = 0;
-                for (int j = 0; j < V.Count(); j++) {
+                for (int j = 0; j < F.Count(); j++) {
                     temp += TperCperFperV[0, j, i];
                 }
                 if(temp > LB) {
@@ -658,14 +659,13 @@ namespace TDMSLibrary2DSoC {
             return SchedLoadpercore;
         }
         /// <summary>
-        /// Bus entries are compared against 0-based bus indices, so a core assigned to bus number
-        /// BusNum is never counted.
+        /// Bus numbers are 1-based, so bus i + 1 is summed into entry i.
         /// </summary>
         public float[] LoadPerBus() {
             float[] loadPerBus = new float[BusNum];
             for(int i = 0; i < BusNum; i++) {
                 for(int j = 0; j < Bus.Length; j++) {
-                    if (Bus[j] == i) {
+                    if (Bus[j] == i + 1) {
                         loadPerBus[i] += LoadPerCore[j];
                     }
                 }
@@ -685,9 +685,9 @@ namespace TDMSLibrary2DSoC {
             SoCcores.Add("# From core C_N to C_1, sequence of (bits per cyclic register) per core in SoC ");
             #endregion
             int maxScheduleIndex = reg[reg.Count - 1].ScheduleIndex;
-            // The last slot (index maxScheduleIndex) is excluded by the strict bound, and every
-            // lower slot must have at least one register or tempreg[0] throws.
-            for (int i = 0; i < maxScheduleIndex; i++) {
+            // Every slot up to maxScheduleIndex must have at least one register or tempreg[0]
+            // throws.
+            for (int i = 0; i <= maxScheduleIndex; i++) {
                 #region Initialize RegisterVector
                 for (int q = 0; q < RegisterVector.Length; q++) {
                     RegisterVector[q] = 0;

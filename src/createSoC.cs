@@ -1019,9 +1019,9 @@ namespace TDMSLibrary2DSoC
             List<IPCORE> corelist = new List<IPCORE>();
             List<IPCORE> bufflist = new List<IPCORE>();
             //WF
-            //Sqrt of island surface rounded, to get initial width for core placement.
-            //Height was taken as arbitrary value.
-            float width = (float)Math.Round(Math.Sqrt((float)maxsurface));
+            //Sqrt of island surface rounded, to get initial width for core placement, or the widest
+            //core's width when that is larger. Height was taken as arbitrary value.
+            float width = Math.Max((float)Math.Round(Math.Sqrt((float)maxsurface)), islandcores.Max(c => c.Frame.rect.width));
             // Height only needs to be large enough that no core fails to fit vertically. The real
             // height is taken from the placed cores below.
             float height = (float)50000;
@@ -1101,8 +1101,8 @@ namespace TDMSLibrary2DSoC
                             core.Frame.rect.height = height_new - core.Frame.rect.yMin;
                         }
                     }
-                    // Removing at i without stepping i back skips the element that moves into slot
-                    // i.
+                    // After a removal, i steps back so the element that moves into slot i is
+                    // still checked.
                     for (int i = 0; i < usedRectangles.Count; i++)
                     {
                         if (usedRectangles[i].Frame.rect.height <= 0
@@ -1111,6 +1111,7 @@ namespace TDMSLibrary2DSoC
                             || usedRectangles[i].Frame.rect.yMin < 0)
                         {
                             usedRectangles.RemoveAt(i);
+                            i--;
                         }
                     }
                 }
@@ -1350,7 +1351,7 @@ namespace TDMSLibrary2DSoC
                                 resSrect.Frame.rect.width = p.Frame.rect.width;
                                 resSrect.Frame.rect.height = (t.Frame.rect.yMin - p.Frame.rect.yMin);
                             }
-                            else if (t.Frame.rect.yMin < p.Frame.rect.yMin)
+                            else
                             {
                                 mergedRect.Frame.rect.y = p.Frame.rect.yMin;
                                 resSrect.Frame.rect.x = t.Frame.rect.x;
@@ -1366,7 +1367,7 @@ namespace TDMSLibrary2DSoC
                                 resFrect.Frame.rect.width = t.Frame.rect.width;
                                 resFrect.Frame.rect.height = (t.Frame.rect.yMax - p.Frame.rect.yMax);
                             }
-                            else if (t.Frame.rect.yMax < p.Frame.rect.yMax)
+                            else
                             {
                                 mergedRect.Frame.rect.height = t.Frame.rect.yMax - mergedRect.Frame.rect.yMin;
                                 resFrect.Frame.rect.x = p.Frame.rect.x;
@@ -1583,15 +1584,14 @@ namespace TDMSLibrary2DSoC
             }
             var list = new List<int>(Enumerable.Repeat(digitMin, numDigits));
 
-            // Range(0, numDigits-1) leaves out the last index, and Next's upper bound is
-            // exclusive, so the last candidate in the list is never picked either. Once the
-            // candidate list empties, Next(0,-1) throws.
-            var indexesWeCanStillIncrement = new List<int>(Enumerable.Range(0, numDigits - 1));
+            // Every index starts as a candidate, and Next's upper bound is exclusive, so any
+            // remaining candidate can be picked.
+            var indexesWeCanStillIncrement = new List<int>(Enumerable.Range(0, numDigits));
 
             var random = new Random();
             for (var i = numDigits * digitMin; i < targetSum; ++i)
             {
-                var nextIndexWeveIncremented = random.Next(0, indexesWeCanStillIncrement.Count - 1);
+                var nextIndexWeveIncremented = random.Next(0, indexesWeCanStillIncrement.Count);
                 var listIndexToIncrementFurther = indexesWeCanStillIncrement[nextIndexWeveIncremented];
                 if (++list[listIndexToIncrementFurther] == digitMax)
                 {
@@ -1902,8 +1902,8 @@ namespace TDMSLibrary2DSoC
                                 } else
                                 {
                                     int indV = Array.IndexOf(islandcores[i - 1].VoltageLevels.V_LEVEL, voltagelevels.V_LEVEL[k - 1]);
-                                    //WF: static power only where dynamic power is nonzero
-                                    if (islandcores[i - 1].coreTestDynamicPower.P_CORE[(j - 1 + islandcores[i - 1].TDMFQ.FQ.Length * indV)] == 0)
+                                    //WF: static power only where dynamic power is nonzero, or everywhere without dynamic power data
+                                    if (islandcores[i - 1].coreTestDynamicPower.Enable && islandcores[i - 1].coreTestDynamicPower.P_CORE[(j - 1 + islandcores[i - 1].TDMFQ.FQ.Length * indV)] == 0)
                                     {
                                         strcore = strcore + "(C" + islandcores[i - 1].index + ",F" + j.ToString() + ",V" + k.ToString() + ") " + 0.ToString(CultureInfo.InvariantCulture.NumberFormat) + " ";
                                     } else

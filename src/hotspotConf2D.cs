@@ -176,7 +176,7 @@ namespace TDMSLibrary2DSoC
                             }
                             // This converts microwatts to watts. For example, 2500 uW at a power
                             // factor of 1 gives "0.002500".
-                            ptraces[t.core - 1] = string.Format("{0:0.000000}", t.SPk[spfindex,spvindex] * 0.000001 * powerfactor);
+                            ptraces[t.core - 1] = string.Format(CultureInfo.InvariantCulture, "{0:0.000000}", t.SPk[spfindex,spvindex] * 0.000001 * powerfactor);
                             // The totals are summed from the rounded strings, so they match
                             // exactly what the trace file contains.
                             total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat);
@@ -188,7 +188,7 @@ namespace TDMSLibrary2DSoC
                 // Active tasks run last and overwrite any idle entry for their core. Their value
                 // is dynamic plus static power at the selected point. selectedV is 1-based and
                 // selectedFQ is 0-based.
-                TaskSet.ForEach(t => { ptraces[t.core - 1] = ((string.Format("{0:0.000000}", (t.Pk[t.selectedFQ,t.selectedV-1] * 0.000001 * powerfactor) + (t.SPk[t.selectedFQ, t.selectedV - 1] * 0.000001 * powerfactor)))); total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); });
+                TaskSet.ForEach(t => { ptraces[t.core - 1] = ((string.Format(CultureInfo.InvariantCulture, "{0:0.000000}", (t.Pk[t.selectedFQ,t.selectedV-1] * 0.000001 * powerfactor) + (t.SPk[t.selectedFQ, t.selectedV - 1] * 0.000001 * powerfactor)))); total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); });
                 string practrace = "";
                 for (int i = 0; i < ptraces.Length; i++)
                 {
@@ -198,7 +198,7 @@ namespace TDMSLibrary2DSoC
                 string totaltrace = "";
                 for (int i = 0; i < total.Length; i++)
                 {
-                    totaltrace = totaltrace + string.Format("{0:0.00000#}", total[i]) + "\t";
+                    totaltrace = totaltrace + string.Format(CultureInfo.InvariantCulture, "{0:0.00000#}", total[i]) + "\t";
                     // The totals are in watts, so they are multiplied by 1e6 to compare with
                     // limits given in microwatts. Per-island checks run only when there is one
                     // limit per island.
@@ -245,8 +245,8 @@ namespace TDMSLibrary2DSoC
         /// </summary>
         public List<ProcessStartInfo> RunHotSpotTwoRunWFP()
         {
-            string args1 = "";
-            string args2 = "";
+            string[] args1 = null;
+            string[] args2 = null;
             List<ProcessStartInfo> psinfo = new List<ProcessStartInfo>();
             string filename = Path.GetFileNameWithoutExtension(socname);
             string workingdirectory = Path.GetDirectoryName(socname);
@@ -262,19 +262,17 @@ namespace TDMSLibrary2DSoC
 
             if (bool.Parse(HotspotParameters[5]))
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile + " -p " + ptracefile + " -steady_file " + steadyfile +
-                " -model_type grid -grid_steady_file " + gsteady;
+                args1 = new[] { "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-steady_file", steadyfile, "-model_type", "grid", "-grid_steady_file", gsteady };
 
                 // In the second run, -init_file reads the first run's steady output, and -o writes
                 // the transient trace that WriteSoCTtotalFile looks for as _tworuns.ttrace.
-                args2 = " -c " + hotspotconfigFile + " -init_file " + steadyfile + " -f " + flpfile + " -p " + ptracefile + " -o " + ttracefile
-                + " -steady_file " + fsteady + " -model_type grid -grid_steady_file " + gfsteady;
+                args2 = new[] { "-c", hotspotconfigFile, "-init_file", steadyfile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", fsteady, "-model_type", "grid", "-grid_steady_file", gfsteady };
             }
             else
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile + " -p " + ptracefile + " -steady_file " + steadyfile;
+                args1 = new[] { "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-steady_file", steadyfile };
 
-                args2 = " -c " + hotspotconfigFile + " -init_file " + steadyfile + " -f " + flpfile + " -p " + ptracefile + " -o " + ttracefile + " -steady_file " + fsteady;
+                args2 = new[] { "-c", hotspotconfigFile, "-init_file", steadyfile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", fsteady };
             }
 
             ProcessStartInfo hotspot1 = new ProcessStartInfo();
@@ -283,7 +281,8 @@ namespace TDMSLibrary2DSoC
             hotspot1.FileName = hotspotFile;
             hotspot1.WorkingDirectory = Path.GetDirectoryName(socname);
             hotspot1.WindowStyle = ProcessWindowStyle.Hidden;
-            hotspot1.Arguments = args1;
+            foreach (string arg in args1)
+                hotspot1.ArgumentList.Add(arg);
             psinfo.Add(hotspot1);
 
             ProcessStartInfo hotspot2 = new ProcessStartInfo();
@@ -292,20 +291,21 @@ namespace TDMSLibrary2DSoC
             hotspot2.FileName = hotspotFile;
             hotspot2.WorkingDirectory = Path.GetDirectoryName(socname);
             hotspot2.WindowStyle = ProcessWindowStyle.Hidden;
-            hotspot2.Arguments = args2;
+            foreach (string arg in args2)
+                hotspot2.ArgumentList.Add(arg);
             psinfo.Add(hotspot2);
 
             return psinfo;
         }
         public List<ProcessStartInfo> RunHotSpotTwoRunWSL()
         {
-            string args1 = "";
-            string args2 = "";
+            string[] args1 = null;
+            string[] args2 = null;
             List<ProcessStartInfo> psinfo = new List<ProcessStartInfo>();
             string filename = Path.GetFileNameWithoutExtension(socname);
             // The Linux layer is invoked by name, and all file arguments use the /mnt/ paths built
             // in the constructor.
-            string hotspotFile = "wsl hotspot";
+            string hotspotFile = "wsl";
             string hotspotconfigFile = WSLHOTSPOTPATH + "hotspot.config";
             string flpfile = WSLSOCPATH + filename + ".flp";
             string ptracefile = WSLSOCPATH + filename + ".ptrace";
@@ -317,20 +317,15 @@ namespace TDMSLibrary2DSoC
 
             if (bool.Parse(HotspotParameters[5]))
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile +
-                " -p " + ptracefile
-                 + " -steady_file " + steadyfile + " -model_type grid -grid_steady_file " + gsteady;
-                args2 = " -c " + hotspotconfigFile + " -init_file " + steadyfile + " -f " + flpfile +
-                " -p " + ptracefile + " -o " + ttracefile + " -steady_file " + fsteady + " -model_type grid -grid_steady_file " + gfsteady;
+                args1 = new[] { "hotspot", "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-steady_file", steadyfile, "-model_type", "grid", "-grid_steady_file", gsteady };
+                args2 = new[] { "hotspot", "-c", hotspotconfigFile, "-init_file", steadyfile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", fsteady, "-model_type", "grid", "-grid_steady_file", gfsteady };
 
             }
             else
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile +
-                " -p " + ptracefile + " -steady_file " + steadyfile;
+                args1 = new[] { "hotspot", "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-steady_file", steadyfile };
 
-                args2 = " -c " + hotspotconfigFile + " -init_file " + steadyfile + " -f " + flpfile +
-                " -p " + ptracefile + " -o " + ttracefile + " -steady_file " + fsteady;
+                args2 = new[] { "hotspot", "-c", hotspotconfigFile, "-init_file", steadyfile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", fsteady };
             }
 
             ProcessStartInfo hotspot1 = new ProcessStartInfo();
@@ -339,7 +334,8 @@ namespace TDMSLibrary2DSoC
             hotspot1.FileName = hotspotFile;
             hotspot1.WorkingDirectory = Path.GetDirectoryName(socname);
             hotspot1.WindowStyle = ProcessWindowStyle.Hidden;
-            hotspot1.Arguments = args1;
+            foreach (string arg in args1)
+                hotspot1.ArgumentList.Add(arg);
             psinfo.Add(hotspot1);
 
             ProcessStartInfo hotspot2 = new ProcessStartInfo();
@@ -348,7 +344,8 @@ namespace TDMSLibrary2DSoC
             hotspot2.FileName = hotspotFile;
             hotspot2.WorkingDirectory = Path.GetDirectoryName(socname);
             hotspot2.WindowStyle = ProcessWindowStyle.Hidden;
-            hotspot2.Arguments = args2;
+            foreach (string arg in args2)
+                hotspot2.ArgumentList.Add(arg);
             psinfo.Add(hotspot2);
 
             return psinfo;
@@ -359,7 +356,7 @@ namespace TDMSLibrary2DSoC
         /// </summary>
         public List<ProcessStartInfo> RunHotSpotOneRunWFP()
         {
-            string args1 = "";
+            string[] args1 = null;
             List<ProcessStartInfo> psinfo = new List<ProcessStartInfo>();
             string filename = Path.GetFileNameWithoutExtension(socname);
             string workingdirectory = Path.GetDirectoryName(socname);
@@ -372,14 +369,11 @@ namespace TDMSLibrary2DSoC
             string gsteadyfile = Path.Combine(workingdirectory, filename + ".grid.fsteady");
             if (bool.Parse(HotspotParameters[5]))
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile + " -p " + ptracefile +
-                 " -o " + ttracefile
-                 + " -steady_file " + steadyfile + " -model_type grid -grid_steady_file " + gsteadyfile;
+                args1 = new[] { "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", steadyfile, "-model_type", "grid", "-grid_steady_file", gsteadyfile };
             }
             else
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile + " -p " + ptracefile +
-                 " -o " + ttracefile + " -steady_file " + steadyfile;
+                args1 = new[] { "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", steadyfile };
             }
             ProcessStartInfo hotspot1 = new ProcessStartInfo();
             hotspot1.CreateNoWindow = false;
@@ -387,16 +381,17 @@ namespace TDMSLibrary2DSoC
             hotspot1.FileName = hotspotFile;
             hotspot1.WorkingDirectory = Path.GetDirectoryName(socname);
             hotspot1.WindowStyle = ProcessWindowStyle.Hidden;
-            hotspot1.Arguments = args1;
+            foreach (string arg in args1)
+                hotspot1.ArgumentList.Add(arg);
             psinfo.Add(hotspot1);
 
             return psinfo;
         }
         public List<ProcessStartInfo> RunHotSpotOneRunWSL()
         {
-            string args1 = "";
+            string[] args1 = null;
             List<ProcessStartInfo> psinfo = new List<ProcessStartInfo>();
-            string hotspotFile = "wsl hotspot";
+            string hotspotFile = "wsl";
             string hotspotconfigFile = WSLHOTSPOTPATH + "hotspot.config";
             string flpfile = WSLSOCPATH + Path.GetFileName(socname.Remove(socname.Length - 4) + ".flp");
             string ptracefile = WSLSOCPATH + Path.GetFileName(socname.Remove(socname.Length - 4) + ".ptrace");
@@ -406,13 +401,11 @@ namespace TDMSLibrary2DSoC
 
             if (bool.Parse(HotspotParameters[5]))
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile + " -p " + ptracefile + " -o " + ttracefile
-                 + " -steady_file " + steadyfile + " -model_type grid -grid_steady_file " + gsteadyfile;
+                args1 = new[] { "hotspot", "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", steadyfile, "-model_type", "grid", "-grid_steady_file", gsteadyfile };
             }
             else
             {
-                args1 = " -c " + hotspotconfigFile + " -f " + flpfile + " -p " + ptracefile + " -o " + ttracefile
-                 + " -steady_file " + steadyfile;
+                args1 = new[] { "hotspot", "-c", hotspotconfigFile, "-f", flpfile, "-p", ptracefile, "-o", ttracefile, "-steady_file", steadyfile };
             }
             ProcessStartInfo hotspot1 = new ProcessStartInfo();
             hotspot1.CreateNoWindow = false;
@@ -420,7 +413,8 @@ namespace TDMSLibrary2DSoC
             hotspot1.FileName = hotspotFile;
             hotspot1.WorkingDirectory = Path.GetDirectoryName(socname);
             hotspot1.WindowStyle = ProcessWindowStyle.Hidden;
-            hotspot1.Arguments = args1;
+            foreach (string arg in args1)
+                hotspot1.ArgumentList.Add(arg);
             psinfo.Add(hotspot1);
 
             return psinfo;
@@ -539,22 +533,24 @@ namespace TDMSLibrary2DSoC
             hotloor.FileName = hotfloorplanfile;
             hotloor.WorkingDirectory = Path.GetDirectoryName(socname);
             hotloor.WindowStyle = ProcessWindowStyle.Hidden;
-            hotloor.Arguments = " -c " + hotspotFile + " -f " + descfile + " -p " + ptracefile + " -o " + flpfile;
+            foreach (string arg in new[] { "-c", hotspotFile, "-f", descfile, "-p", ptracefile, "-o", flpfile })
+                hotloor.ArgumentList.Add(arg);
             return hotloor;
         }
         public ProcessStartInfo LaunchHotFloorPlanWSL()
         {
-            string hotspotFile = hotspotconfigfile;
+            string hotspotFile = WSLHOTSPOTPATH + "hotspot.config";
             string descfile = WSLSOCPATH + Path.GetFileName(socname.Remove(socname.Length - 4) + "_floorplan.desc");
             string ptracefile = WSLSOCPATH + Path.GetFileName(socname.Remove(socname.Length - 4) + "_floorplan.p");
             string flpfile = WSLSOCPATH + Path.GetFileName(socname.Remove(socname.Length - 4) + ".flp");
             ProcessStartInfo hotloor = new ProcessStartInfo();
             hotloor.CreateNoWindow = false;
             hotloor.UseShellExecute = false;
-            hotloor.FileName = "wsl hotfloorplan";
+            hotloor.FileName = "wsl";
             hotloor.WorkingDirectory = Path.GetDirectoryName(socname);
             hotloor.WindowStyle = ProcessWindowStyle.Hidden;
-            hotloor.Arguments = " -c " + hotspotFile + " -f " + descfile + " -p " + ptracefile + " -o " + flpfile;
+            foreach (string arg in new[] { "hotfloorplan", "-c", hotspotFile, "-f", descfile, "-p", ptracefile, "-o", flpfile })
+                hotloor.ArgumentList.Add(arg);
             return hotloor;
         }
         /// <summary>
@@ -619,7 +615,7 @@ namespace TDMSLibrary2DSoC
                                     }
                                 }
                             }
-                            ptraces[t.core - 1] = string.Format("{0:0.000000}", t.SPk[spfindex,spvindex] * 0.000001 * powerfactor); total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); pcore[t.core - 1] = t.core;
+                            ptraces[t.core - 1] = string.Format(CultureInfo.InvariantCulture, "{0:0.000000}", t.SPk[spfindex,spvindex] * 0.000001 * powerfactor); total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); pcore[t.core - 1] = t.core;
                         }
                     }
                 });
@@ -639,10 +635,10 @@ namespace TDMSLibrary2DSoC
                     // One slot past the last sample, only static power is reported.
                     if (i - (int)Math.Truncate((double)t.ST / Period) == numelements)
                     {
-                        ptraces[t.core - 1] = string.Format("{0:0.000000}", t.SPk[t.selectedFQ,t.selectedV-1] * 0.000001 * powerfactor);
+                        ptraces[t.core - 1] = string.Format(CultureInfo.InvariantCulture, "{0:0.000000}", t.SPk[t.selectedFQ,t.selectedV-1] * 0.000001 * powerfactor);
                     }
                     else
-                        ptraces[t.core - 1] = string.Format("{0:0.000000}", (t.Pik[t.selectedFQ,t.selectedV-1,i - (int)Math.Truncate(t.ST / Period)]  * powerfactor) + (t.SPk[t.selectedFQ,t.selectedV-1] * 0.000001 * powerfactor) );
+                        ptraces[t.core - 1] = string.Format(CultureInfo.InvariantCulture, "{0:0.000000}", (t.Pik[t.selectedFQ,t.selectedV-1,i - (int)Math.Truncate(t.ST / Period)]  * powerfactor) + (t.SPk[t.selectedFQ,t.selectedV-1] * 0.000001 * powerfactor) );
                     total[t.island - 1] += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat); soc_total += float.Parse(ptraces[t.core - 1], CultureInfo.InvariantCulture.NumberFormat);
                 });
 
@@ -655,7 +651,7 @@ namespace TDMSLibrary2DSoC
                 string totaltrace = "";
                 for (int j = 0; j < total.Length; j++)
                 {
-                    totaltrace = totaltrace + string.Format("{0:0.000000#}", total[j]) + "\t";
+                    totaltrace = totaltrace + string.Format(CultureInfo.InvariantCulture, "{0:0.000000#}", total[j]) + "\t";
                     // Here the limit is converted to watts instead of scaling the total.
                     if (power_enable && power_limit.Length == total.Length && total[j] > (float)(power_limit[j] * 0.000001))
                     { Console.WriteLine("Power consumption violation (if static power is also considered)"); }
@@ -739,8 +735,8 @@ namespace TDMSLibrary2DSoC
                     string[] processor = rw.readtxtfile(socfile.Remove(socfile.Length - 4) + ".tempptrace");
                     for (int i = 0; i < processor.Length; i++)
                     {   if(i<processor.Length-1)
-                        { initemtemperature = initemtemperature + string.Format("{0:0.00}", (double.Parse(HinitTemp, CultureInfo.InvariantCulture.NumberFormat) - 273.15)) + "\t"; }
-                         else { initemtemperature = initemtemperature+string.Format("{0:0.00}", (double.Parse(HinitTemp, CultureInfo.InvariantCulture.NumberFormat) - 273.15)); }
+                        { initemtemperature = initemtemperature + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", (double.Parse(HinitTemp, CultureInfo.InvariantCulture.NumberFormat) - 273.15)) + "\t"; }
+                         else { initemtemperature = initemtemperature+string.Format(CultureInfo.InvariantCulture, "{0:0.00}", (double.Parse(HinitTemp, CultureInfo.InvariantCulture.NumberFormat) - 273.15)); }
                     }
                     list = File.ReadAllLines(ttotalfile).ToList();
                     int index = 1;
@@ -810,7 +806,7 @@ namespace TDMSLibrary2DSoC
                                         MaximumFL = double.Parse(temp, CultureInfo.InvariantCulture.NumberFormat);
                                     }
                                 }
-                                islandTemp[k] = string.Format("{0:0.00}", MaximumFL);
+                                islandTemp[k] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", MaximumFL);
                             }
                             string totaltrace = "";
                             double MaximumTL = 0;
@@ -824,7 +820,7 @@ namespace TDMSLibrary2DSoC
                                 totaltrace = totaltrace + island + "\t";
                             }
                             // The last column is the hottest island in that sample.
-                            dataentry.Add(totaltrace + string.Format("{0:0.00}", MaximumTL));
+                            dataentry.Add(totaltrace + string.Format(CultureInfo.InvariantCulture, "{0:0.00}", MaximumTL));
                         }
                     }
                    

@@ -28,11 +28,12 @@ namespace TDMSLibrary2DSoC.Tests
         }
 
         /// <summary>
-        /// Copies the files of tests/data, or of the set of inputs in its folder of that name.
+        /// Copies the files of tests/data, or of the set of inputs in its folder of that name, to a
+        /// folder whose name holds a space.
         /// </summary>
         public static string Copy(string set = "")
         {
-            string dir = Path.Combine(Path.GetTempPath(), "tdms-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "tdms " + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             foreach (string file in Directory.GetFiles(Path.Combine(Root, "tests", "data", set)))
             {

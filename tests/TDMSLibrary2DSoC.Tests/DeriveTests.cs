@@ -48,6 +48,23 @@ namespace TDMSLibrary2DSoC.Tests
         }
 
         [Fact]
+        public void DeriveWithoutDynamicPower()
+        {
+            string dir = Data.Copy();
+            Data.Replace(Path.Combine(dir, "coreC.cdf"), "P_CORE: [ (F1,V1) 150 (F2,V1) 75 ] : mW\n", "");
+            Data.Derive(dir, "", Data.NoThermal);
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "soc1.soc"));
+            Assert.DoesNotContain(lines, l => l.StartsWith("P_CORE:"));
+            Assert.Contains("(C4,F1,V1) 6000 ", lines.Single(l => l.StartsWith("SP_CORE:")));
+        }
+
+        [Fact]
+        public void RandomDigitsReachTheirSum()
+        {
+            Assert.Equal(new[] { 1, 1 }, createSoC.RandomListByIncrementing(0, 1, 2, 2));
+        }
+
+        [Fact]
         public void DeriveFromDefaultCores()
         {
             string dir = Data.Copy();

@@ -47,6 +47,32 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Equal(100, soc.ATEF);
             Assert.Equal(new float[] { 900000, 400000 }, soc.Plimit);
             Assert.Equal(new float[] { 70000, 70000, 120000, 20000 }, soc.LoadPerCore);
+            Assert.Equal(new float[] { 140000, 140000 }, soc.LoadPerBus());
+        }
+
+        /// <summary>
+        /// A tester frequency in KHz, frequencies loaded in KHz, quanta in GHz and a bus list split
+        /// by a tab all give quanta and lanes in one unit and one bus per name.
+        /// </summary>
+        [Fact]
+        public void LoadOtherFrequencyUnits()
+        {
+            string dir = Data.Copy();
+            string tam = Path.Combine(dir, "soc1.tam");
+            Data.Replace(tam, "100 :   MHz", "100000 : KHz");
+            Data.Replace(tam, "[ B1 B2 ]", "[ B1\t B2 ]");
+            SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
+            Assert.Equal(100, soc.ATEF);
+            Assert.Equal(2, soc.BusNum);
+            soc = new SoC2DConf(Path.Combine(dir, "soc1.soc"), tam, "", Data.NoThermal, true, true, true, true, new[] { "nm", "um", "V", "KHz", "us", "uW", "um^2" });
+            Assert.Equal(100, soc.FQ[0], 3);
+            Assert.Equal(100, soc.Fmax[0, 0], 3);
+            Assert.Equal(100, soc.ATEF);
+            Data.Replace(Path.Combine(dir, "soc1.soc"), "(F1) 100 (F2) 50 ]    :   MHz", "(F1) 2 (F2) 1 ]    :   GHz");
+            Data.Replace(tam, "100000 : KHz", "4 : GHz");
+            soc = Data.Load(dir, "", Data.NoThermal);
+            Assert.Equal(new float[] { 2, 1 }, soc.FQ);
+            Assert.Equal(4, soc.ATEF);
         }
 
         [Theory]
@@ -153,6 +179,7 @@ namespace TDMSLibrary2DSoC.Tests
             SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
             RunGreedy(soc, 0, soc.Plimit, produceRegSched: true);
             string[] lines = File.ReadAllLines(Path.Combine(dir, "soc1_RegSched_soc1.v2d"));
+            Assert.Equal(new[] { "T: 1418", "C2 V2," }, lines.Skip(lines.Length - 3).Take(2));
             Assert.Contains(lines, l => l.StartsWith("T: 0"));
             Assert.Contains(lines, l => l.Contains("C4 V1"));
             Assert.Contains(lines, l => l.StartsWith("Vector  0: "));
@@ -163,7 +190,17 @@ namespace TDMSLibrary2DSoC.Tests
         {
             string dir = Data.Copy();
             SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
-            List<Task> tasks = RunGreedy(soc, 0, soc.Plimit, producePtrace: true);
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            List<Task> tasks;
+            try
+            {
+                tasks = RunGreedy(soc, 0, soc.Plimit, producePtrace: true);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             float end = tasks.Max(t => t.ET);
             SyntaxChecker sc = new SyntaxChecker();
             List<pMeasurementSet> power = new List<pMeasurementSet>();

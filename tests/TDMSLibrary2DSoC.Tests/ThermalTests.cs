@@ -59,20 +59,26 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Equal(2, cs.Bus.Distinct().Count());
         }
 
+        /// <summary>
+        /// Each floorplan method, and the normal one with a core wider than the square root of the
+        /// chip's surface.
+        /// </summary>
         [Theory]
-        [InlineData(createSoC.flpChoice.flpSimple)]
-        [InlineData(createSoC.flpChoice.flpDirect)]
-        [InlineData(createSoC.flpChoice.flpNormal)]
-        public void FloorplanMethods(createSoC.flpChoice method)
+        [InlineData(createSoC.flpChoice.flpSimple, "300 300")]
+        [InlineData(createSoC.flpChoice.flpDirect, "300 300")]
+        [InlineData(createSoC.flpChoice.flpNormal, "300 300")]
+        [InlineData(createSoC.flpChoice.flpNormal, "3000 30")]
+        public void FloorplanMethods(createSoC.flpChoice method, string geometry)
         {
             string dir = Data.Copy();
+            Data.Replace(Path.Combine(dir, "coreC.cdf"), "0 0 300 300", "0 0 " + geometry);
             string soc = Path.Combine(dir, "soc1.soc");
             createSoC cs = new createSoC();
             cs.CoreDataFiles = Data.CoreFiles(dir);
             IP2DSoC data = cs.Derive2DIPSoCWFP(soc, Path.Combine(dir, "soc1.init2D"), Data.CopyHotspot(dir), Parameters("2", "false"));
             Data.Run(data.StartInfo);
             List<IPCORE> cores = method == createSoC.flpChoice.flpNormal ? data.AllCores : cs.getCoresFromFlpWFP(data.AllCores, Path.Combine(dir, "soc1.flp"));
-            cs.create2DFloorplanWFP(data.NumIsland, cores, data.AllCores.Count, soc, method);
+            Assert.True(System.Threading.Tasks.Task.Run(() => cs.create2DFloorplanWFP(data.NumIsland, cores, data.AllCores.Count, soc, method)).Wait(60000));
             string[] names = File.ReadAllLines(Path.Combine(dir, "soc1.tempptrace"));
             Assert.Equal(new[] { "C1", "C2", "C3", "C4" }, names.Take(4));
             Assert.Equal(names.Length + 1, File.ReadAllLines(Path.Combine(dir, "soc1.icd")).Length);
