@@ -262,17 +262,22 @@ namespace TDMSLibrary2DSoC
                             s1[1] = VMax.ToString();
                             s2[0] = "";
                             s2[1] = "0";
-                            // Unlike the other groups, SP_CORE adds only the value error, not the
-                            // unit result.
+                            // SP_CORE adds its value error, then its unit result.
                             EFL = checkSoCSimpleVectorWithValueSyntax(ParameterValue[1], s1, s2, "SP_CORE", true, false, true, SOCName);
                             if (EFL[0] != "OK")
                             {
                                 error_list.Add(EFL[1]);
                             }
+                            if (EFL1[0] != "OK")
+                            {
+                                error_list.Add(EFL1[1]);
+                            }
                         }
                         if (ParameterValue[0] == "CORE_WRAPPER_PP")
                         {
                             subgroups_list.Add(ParameterValue[0]);
+                            // The group has no unit, so no earlier group's unit result is reported.
+                            EFL1 = new string[] { "OK", "" };
                             EFL = checkSoCSimpleValueSyntax(ParameterValue[1], "CORE_WRAPPER_PP");
                             if (EFL[0] != "OK")
                             {
@@ -297,6 +302,7 @@ namespace TDMSLibrary2DSoC
                     {
                         EFL[0] = "Fail";
                         EFL[1] = "Check Parameters. Wrong syntax or some value is missing.";
+                        error_list.Add(EFL[1]);
                     }
                 }
             }
@@ -723,7 +729,8 @@ namespace TDMSLibrary2DSoC
                         // The first output column repeats field 0 scaled by v[0]/f[0]. For
                         // example, 9 * 400/180 gives 20.
                         Output_cptrace[i] = Math.Round(temp * (v[0] / f[0]), 6).ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
-                        for (int j = 0; j < intervalVector.Length; j++)
+                        // Only the fields that the frequency table covers are scaled.
+                        for (int j = 0; j < f.Length; j++)
                         {
                             temp = double.Parse(intervalVector[j], System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
                             // Field j is scaled by v[j+1]/f[j]. Field 1, for instance, uses
@@ -747,9 +754,9 @@ namespace TDMSLibrary2DSoC
                                 // The first value starts the line; every later one is
                                 // tab-prefixed. The format keeps at least six decimals.
                                 if (j == 0 && k == 0)
-                                    Output_cptrace[i] = temp.ToString("0.000000#");
+                                    Output_cptrace[i] = temp.ToString("0.000000#", System.Globalization.CultureInfo.InvariantCulture);
                                 else
-                                    Output_cptrace[i] += "\t" + temp.ToString("0.000000#");
+                                    Output_cptrace[i] += "\t" + temp.ToString("0.000000#", System.Globalization.CultureInfo.InvariantCulture);
                             }
                         }
 

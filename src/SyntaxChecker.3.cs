@@ -220,7 +220,10 @@ namespace TDMSLibrary2DSoC
                             else
                             {
                                 if (verification[1].Split(':')[0] == "Warning")
+                                {
                                     warningPowerProfilePerCore.Add(verification[1].Split(':')[1] + ":" + verification[1].Split(':')[2]);
+                                    verificationAll.Add(verification);
+                                }
                             }
                             if (verificationUnit[0] != "OK")
                             {
@@ -764,10 +767,10 @@ namespace TDMSLibrary2DSoC
 
             if (SOCMessages[0] == "OK")
             {
-                // This check runs on the raw input, with spaces kept, and needs each pair and its
-                // value to be separated by a space. For example "(I1,V1) 0.9" gives two tokens per
-                // value, while "(I1,V1)0.9" gives only one and fails.
-                string[] blahblah = input.Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(' ');
+                // This check runs on the raw input and needs each pair and its value to be separated
+                // by blanks. For example "(I1,V1) 0.9" gives two tokens per value, while
+                // "(I1,V1)0.9" gives only one and fails.
+                string[] blahblah = input.Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (blahblah.Length == ((valuesList.Count()) * 2))
                 {
                     List<string> blah2 = new List<string>();

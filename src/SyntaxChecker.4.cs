@@ -32,6 +32,7 @@ namespace TDMSLibrary2DSoC
             bool HotSpotPathCheck = false;
             bool HinitCheck = false;
             bool HSfileCheck = false;
+            scr.HOTSPOTMESSAGES = new string[] { "HOTSPOT:OK", "Proceed:Syntax OK. " };
 
             if (enhotspot)
             {

@@ -258,6 +258,7 @@ namespace TDMSLibrary2DSoC
                     {
                         results[0] = "Fail";
                         results[1] = "Check Parameters. Wrong syntax or some value is missing.";
+                        syntaxErrorMessages.Add(results[1]);
                     }
                 }
             }
@@ -338,7 +339,7 @@ namespace TDMSLibrary2DSoC
             {
                 // Islands are counted first so the fixed slots can start right after them in the
                 // array.
-                if (lines[i].Split(':')[0].StartsWith("Island"))
+                if (lines[i].Split('#')[0].Trim().Split(':')[0].StartsWith("Island"))
                 {
                     numIslands++;
                 }

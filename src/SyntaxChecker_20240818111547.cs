@@ -115,8 +115,9 @@ namespace TDMSLibrary2DSoC
                                 {
                                     values.Add(m2.Groups[i].Value);                                    
                                     // Power traces are checked only while still inside the
-                                    // declared number of cores.
-                                    if (group == "TI_TIME" && scr.CPTRACEFILESEXIST && var1 <= int.Parse(symbol1[1]))
+                                    // declared number of cores, or on the value that finishes the
+                                    // last one.
+                                    if (group == "TI_TIME" && scr.CPTRACEFILESEXIST && (var1 <= int.Parse(symbol1[1]) || var1 == int.Parse(symbol1[1]) + 1 && var3 > int.Parse(symbol3[1]) && var2 > int.Parse(symbol2[1])))
                                     {
                                         // Both inner counters have overflowed, so the entry just
                                         // read finished a core. var1 has already moved on, so that
@@ -226,10 +227,10 @@ namespace TDMSLibrary2DSoC
 
             if (testresult[0] == "OK")
             {
-                // The original text, with its spaces, is split on blanks. Each entry is expected
-                // as exactly two tokens, "(…)" and the value, separated by whitespace. A value
-                // glued to its triple, or split into pieces, changes the token count.
-                string[] input4 = input.Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(' ');
+                // The original text is split on blanks, dropping empty tokens. Each entry is
+                // expected as exactly two tokens, "(…)" and the value, separated by whitespace. A
+                // value glued to its triple, or split into pieces, changes the token count.
+                string[] input4 = input.Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (input4.Length == 2 * values.Count())
                 {
                     List<string> values2 = new List<string>();
@@ -296,7 +297,7 @@ namespace TDMSLibrary2DSoC
                 {
                     break;
                 }
-                if (line != "" && !line.StartsWith("#"))
+                if (line.Trim() != "" && !line.Trim().StartsWith("#"))
                 {
                     // A line beginning with "timescale" is a header. Any other non-comment line is
                     // data.

@@ -50,9 +50,9 @@ namespace TDMSLibrary2DSoC
                 if (paramsToBeChecked[i].Length != 0 && !paramsToBeChecked[i].StartsWith("#", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // Removes the trailing comment and splits on '='. "soc = a.soc # x" gives
-                    // ["soc ", " a.soc"]. Because the key is not trimmed, a space before '=' makes
-                    // the key match none of the branches, so the line is silently ignored.
+                    // ["soc", " a.soc"], since the key is trimmed.
                     string[] tmpParam = paramsToBeChecked[i].Split('#')[0].Trim().Split('=');
+                    tmpParam[0] = tmpParam[0].Trim();
                     // A line with no '=' becomes a generic error that has no parameter prefix. A
                     // value that itself contains '=' is cut at the second '=', because only
                     // tmpParam[1] is read.
@@ -211,9 +211,8 @@ namespace TDMSLibrary2DSoC
                                 }
                                 else
                                 {
-                                    // Every entry added to suggestionParams in the loop is
-                                    // replaced by the set-difference result after the loop. This
-                                    // warning therefore never reaches the summary.
+                                    // Warnings added to suggestionParams reach the summary when
+                                    // there is no error.
                                     if (cngdTasks != 3)
                                     {
                                         suggestionParams.Add("ChangedTasks:Warning:A value of 3 is proposed (SA)");
@@ -455,8 +454,9 @@ namespace TDMSLibrary2DSoC
                             }
                             else
                             {
-                                // Only the text before ':' is parsed, using the current culture.
-                                if (!float.TryParse(tmpParam[1].Trim().Split(':')[0].Trim().Split('#')[0].Trim(), out float ptracePeriod))
+                                // Only the text before ':' is parsed, with a dot as the decimal
+                                // separator.
+                                if (!float.TryParse(tmpParam[1].Trim().Split(':')[0].Trim().Split('#')[0].Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float ptracePeriod))
                                 {
                                     fileErrors.Add("PtracePeriod:Error:Accepted values are of float type.");
                                 }
@@ -598,9 +598,8 @@ namespace TDMSLibrary2DSoC
                             }
                             else if (tmpParam[1].Trim().Split(' ')[0].Split('#')[0].Trim() == "TotalSoC")
                             {
-                                // The unit after ':' is checked against group 1. Without a ':' no
-                                // unit error is raised, but the value is never stored because
-                                // powerConsSimpleCheck stays false.
+                                // The unit after ':' is checked against group 1. Without a ':' the
+                                // unit is missing, which is an error.
                                 if (tmpParam[1].Split(':').Length > 1)
                                 {
                                     tempUnitsArrays = checkUnitsSyntax(tmpParam[1].Split(':')[1].Trim().Split('#')[0].Trim(), "PowerConstraint", 1);
@@ -612,6 +611,10 @@ namespace TDMSLibrary2DSoC
                                     {
                                         powerConsSimpleCheck = true;
                                     }
+                                }
+                                else
+                                {
+                                    fileErrors.Add("PowerConstraint:Error:No unit. For example TotalSoC 5:W");
                                 }
 
 
@@ -949,14 +952,14 @@ namespace TDMSLibrary2DSoC
             // RegisterOutput and PowerConstraint are not listed, so leaving them out never
             // produces a message.
             var paramsToWarn = allParamsChecked.Except(paramsChecked);
-            // Missing required names cause a FAIL. HotSpotPath is in this list only if its line
-            // appeared with a thermal flag set, and since it then appeared it is never missing. So
-            // a missing HotSpotPath never fails.
+            // Missing required names cause a FAIL. HotSpotPath is required when hotspotParam sets a
+            // thermal flag.
+            if (scr.HOTSPOTPARAMETERS[1] == "true" || scr.HOTSPOTPARAMETERS[2] == "true")
+                incorrectParamsCheckedWithoutThermals.Add("HotSpotPath");
             incorrectParams = paramsToWarn.Intersect(incorrectParamsCheckedWithoutThermals).ToList();
-            // This replaces every warning collected in the loop. Only missing names from
-            // incorrectParamsSuggestions remain, and that list gets "HotSpotPath" only when the
-            // line was present, so this result is always empty.
-            suggestionParams = paramsToWarn.Intersect(incorrectParamsSuggestions).ToList();
+            // Missing names from incorrectParamsSuggestions join the warnings collected in the
+            // loop. That list gets "HotSpotPath" only when the line was present, so none joins.
+            suggestionParams.AddRange(paramsToWarn.Intersect(incorrectParamsSuggestions));
 
             // An error takes priority over warnings. When any error exists, no warning is shown.
             if (incorrectParams.Count > 0 || fileErrors.Count > 0)
@@ -1016,9 +1019,8 @@ namespace TDMSLibrary2DSoC
             else if (suggestionParams.Count > 0 || fileErrorsSuggestion.Count > 0)
             {
                 //add warning 
-                scr.CONFIGMESSAGES = new string[fileErrorsSuggestion.Count + 2];
-                // This is reached only with no errors and a non-empty warning list. As computed
-                // above, that list can only be fileErrorsSuggestion.
+                scr.CONFIGMESSAGES = new string[suggestionParams.Count + fileErrorsSuggestion.Count + 2];
+                // This is reached only with no errors and a non-empty warning list.
                 scr.CONFIGMESSAGES[0] = Path.GetFileNameWithoutExtension(configFile) + ":Warning";
                 scr.CONFIGMESSAGES[1] = "Warning:";
                 if (suggestionParams.Count > 0)
@@ -1027,8 +1029,7 @@ namespace TDMSLibrary2DSoC
                     for (int n = 0; n < suggestionParams.Count; n++)
                     {
                         // Each entry is written as name plus message, with the "Warning" field
-                        // dropped. The array is sized from fileErrorsSuggestion only, so this loop
-                        // assumes suggestionParams is no longer than that list.
+                        // dropped.
                         scr.CONFIGMESSAGES[2 + n] = suggestionParams[n].Split(':')[0] + ":" + suggestionParams[n].Split(':')[2];
                     }
 
@@ -1036,11 +1037,11 @@ namespace TDMSLibrary2DSoC
                 if (fileErrorsSuggestion.Count > 0)
                 {
                     // If both lists had entries, this text is added to the headline after the
-                    // previous one and the loop below overwrites the same slots from index 2.
+                    // previous one and these entries follow the parameter warnings.
                     scr.CONFIGMESSAGES[1] += "There are warnings related to parameters. Check Configuration.";
                     for (int n = 0; n < fileErrorsSuggestion.Count; n++)
                     {
-                        scr.CONFIGMESSAGES[2 + n] = fileErrorsSuggestion[n].Split(':')[0] + ":" + fileErrorsSuggestion[n].Split(':')[2];
+                        scr.CONFIGMESSAGES[2 + suggestionParams.Count + n] = fileErrorsSuggestion[n].Split(':')[0] + ":" + fileErrorsSuggestion[n].Split(':')[2];
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using TDMSLibrary2DSoC;
 using Xunit;
 
@@ -28,6 +29,14 @@ namespace TDMSLibrary2DSoC.Tests
             sc.checkFrequencyCombatibility(new createSoC());
             Assert.Equal("soc1:OK", sc.SCResults.INITMESSAGES[0]);
             Assert.Equal(new[] { "FAIL", "Error:ATE Frequency must be greater than minimum frequency used in TDM." }, sc.SCResults.FREQCOMPMESSAGES);
+
+            Data.Replace(init, "Island2: [", "  Island2: [");
+            sc.checkInit2DSyntax(init, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal(new[] { "soc1:OK", "Proceed:Syntax OK." }, sc.SCResults.INITMESSAGES);
+            Data.Replace(init, "  Island2: [", "Island2 [");
+            sc.checkInit2DSyntax(init, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal("soc1:FAIL", sc.SCResults.INITMESSAGES[0]);
+            Assert.Contains("Check Parameters. Wrong syntax or some value is missing.", sc.SCResults.INITMESSAGES);
         }
 
         [Fact]
@@ -47,6 +56,13 @@ namespace TDMSLibrary2DSoC.Tests
             sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
             Assert.Equal("coreA:FAIL", sc.SCResults.COREDATAMESSAGES[0]);
             Assert.Contains("Check syntax in TI_TIME.", sc.SCResults.COREDATAMESSAGES);
+
+            Data.Replace(cdf, "(F3,V2) 700 ]", "]");
+            Data.Replace(cdf, "SP_CORE: [ (V1) 5 (V2) 8 ] : mW", "SP_CORE: [ (V1) 5 (V2) 8 ]");
+            Data.Replace(cdf, "CORE_WRAPPER_PP: 2\n", "");
+            sc.checkCoreDataFileSyntax(cdf, Path.Combine(dir, "soc1.soc"));
+            Assert.Equal("coreA:FAIL", sc.SCResults.COREDATAMESSAGES[0]);
+            Assert.Contains("Check SP_CORE unit dimension. Wrong syntax or it is missing.", sc.SCResults.COREDATAMESSAGES);
         }
 
         [Fact]
@@ -61,6 +77,11 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Equal("OK", sc.SCResults.SOCMESSAGES[0]);
             Assert.StartsWith("Proceed", sc.SCResults.SOCMESSAGES[1]);
             Assert.Equal("OK", sc.SCResults.TAMMESSAGES[0]);
+
+            File.AppendAllText(Path.Combine(dir, "coreC.cptrace"), "0.1\t0.2\n");
+            sc.checkSoCSyntax(soc);
+            Assert.Equal("OK", sc.SCResults.SOCMESSAGES[0]);
+            Assert.StartsWith("Warning:Check coreC.cptrace. Check syntax in .cptrace file (Line 18).", sc.SCResults.SOCMESSAGES[1]);
 
             Data.Replace(tam, "MAX_ATE_F:\t100 :   MHz", "");
             sc = new SyntaxChecker();
@@ -81,7 +102,7 @@ namespace TDMSLibrary2DSoC.Tests
             string config = Config(dir);
             SyntaxChecker sc = new SyntaxChecker();
             sc.checkConfigSyntax(config, new createSoC());
-            Assert.Equal(new[] { "soc1:OK", "Proceed:Syntax OK." }, sc.SCResults.CONFIGMESSAGES);
+            Assert.Equal(new[] { "soc1:Warning", "Warning:There are warnings related to parameters.", "Step:A value of 0.999 is proposed (SA).", "InitTemp:A value of 400 is proposed (SA)." }, sc.SCResults.CONFIGMESSAGES);
             Assert.Equal(Path.Combine(dir, "soc1.soc"), sc.SCResults.CONFIG[0]);
             Assert.Equal("GRD", sc.SCResults.CONFIG[2]);
             Assert.Equal("0", sc.SCResults.CONFIG[3]);
@@ -92,6 +113,23 @@ namespace TDMSLibrary2DSoC.Tests
             sc.checkHotspotParameters(Path.Combine(dir, "soc1.soc"), false, "", true, "318.15", false, true);
             Assert.Equal("HOTSPOT:OK", sc.SCResults.HOTSPOTMESSAGES[0]);
             Assert.Equal("true", sc.SCResults.HOTSPOTPARAMETERS[5]);
+            sc.checkHotspotParameters(Path.Combine(dir, "soc1.soc"), true, "", true, "318.15", false, false);
+            Assert.Equal("HOTSPOT:FAIL", sc.SCResults.HOTSPOTMESSAGES[0]);
+            File.WriteAllText(Path.Combine(dir, "soc1.flp"), "");
+            File.WriteAllText(Path.Combine(dir, "soc1.ptrace"), "");
+            sc.checkHotspotParameters(Path.Combine(dir, "soc1.soc"), true, "hotspot", false, "318.15", false, false);
+            Assert.Equal("HOTSPOT:OK", sc.SCResults.HOTSPOTMESSAGES[0]);
+            Assert.StartsWith("Warning:Ensure that wsl exists", sc.SCResults.HOTSPOTMESSAGES[1]);
+
+            Data.Replace(config, "PowerConstraint=PerIslandFromFile", "PowerConstraint=TotalSoC 5");
+            Data.Replace(config, "hotspotParam=WIN:false", "hotspotParam=WIN:true");
+            File.WriteAllLines(config, File.ReadAllLines(config).Where(l => !l.StartsWith("HotSpotPath=")));
+            sc = new SyntaxChecker();
+            sc.checkConfigSyntax(config, new createSoC());
+            Assert.Equal("soc1:FAIL", sc.SCResults.CONFIGMESSAGES[0]);
+            Assert.Contains("HotSpotPath", sc.SCResults.CONFIGMESSAGES[1]);
+            Assert.Contains("PowerConstraint:No unit. For example TotalSoC 5:W", sc.SCResults.CONFIGMESSAGES);
+            File.WriteAllText(config, File.ReadAllText(config).Replace("PowerConstraint=TotalSoC 5", "PowerConstraint=PerIslandFromFile").Replace("hotspotParam=WIN:true", "hotspotParam=WIN:false"));
 
             Data.Replace(config, "Units=nm,um,V,MHz,us,uW,um^2", "Units=nm,um,V,MHz,us,uW,mm^3");
             sc = new SyntaxChecker();

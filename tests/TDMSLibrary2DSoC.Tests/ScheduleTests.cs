@@ -239,13 +239,23 @@ namespace TDMSLibrary2DSoC.Tests
         {
             string dir = Data.Copy();
             string trace = Path.Combine(dir, "scan.cptrace");
-            File.WriteAllLines(trace, new[] { "timescale:10:us", "9 9 9 9" });
+            File.WriteAllLines(trace, new[] { "timescale:10:us", "9 9 9 9", "9 9 9 9 9" });
             SyntaxChecker sc = new SyntaxChecker();
             sc.handlecptrace(trace, 1, true);
             string[] byFrequency = File.ReadAllLines(Path.Combine(dir, "scan_new.cptrace"));
             Assert.Equal("timescale:10:us", byFrequency[0]);
             Assert.Equal("20\t10\t10\t10\t10", byFrequency[1]);
-            sc.handlecptrace(trace, 1, false);
+            Assert.Equal("20\t10\t10\t10\t10", byFrequency[2]);
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                sc.handlecptrace(trace, 1, false);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
             string[] byVoltage = File.ReadAllLines(Path.Combine(dir, "scan_new.cptrace"));
             Assert.StartsWith("6.712810\t9.000000\t11.621901\t6.712810\t", byVoltage[1]);
         }
