@@ -207,8 +207,7 @@ namespace TDMSLibrary2DSoC
                                         if (groupName == "values" && match.Groups[i].Value != "")
                                         {
                                             double res = 0f;
-                                            Double.TryParse(match.Groups[i].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out res);
-                                            if (res == 0)
+                                            if (!Double.TryParse(match.Groups[i].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out res))
                                             {
                                                 result[0] = "Fail";
                                                 result[1] = "Error:Unknown format in line " + (countLines + 1);
@@ -303,8 +302,7 @@ namespace TDMSLibrary2DSoC
                                         if (groupName == "values" && match.Groups[k].Value != "")
                                         {
                                             float res = 0f;
-                                            Single.TryParse(match.Groups[k].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out res);
-                                            if (res == 0)
+                                            if (!Single.TryParse(match.Groups[k].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out res))
                                             {
                                                 result[0] = "Fail";
                                                 result[1] = "Error:Unknown format in line " + (countLines + 1);
@@ -512,7 +510,7 @@ namespace TDMSLibrary2DSoC
                         {
                             valuetest = m.Groups[i].Value;
                             string[] vals = valuetest.Split(',');
-                            nrect.island = int.Parse(vals[0].Substring(1, 1));
+                            nrect.island = int.Parse(vals[0].Substring(1));
                             nrect.core = vals[1];
                             nrect.voltage = vals[2];
                         }
@@ -826,7 +824,8 @@ namespace TDMSLibrary2DSoC
             catch { }
             if (File.Exists(timescalename))
             {
-                string[] lines = File.ReadAllLines(timescalename);
+                // Blank lines and comments are skipped, as the checker skips them.
+                string[] lines = File.ReadAllLines(timescalename).Select(l => l.Split('#')[0].Trim()).Where(l => l != "").ToArray();
                 timescale = new TimeScale(int.Parse(lines[0].Split(':')[0].Trim(), CultureInfo.InvariantCulture.NumberFormat), lines[0].Split(':')[1].Trim());
             }
             return timescale;

@@ -62,10 +62,9 @@ namespace TDMSLibrary2DSoC
                         continue;
                     }
 
-                    // The text before any '#' decides the line kind: "C" marks the core header,
-                    // and anything else is taken as a value row. A header whose first token starts
-                    // with '_' is therefore parsed as values and fails.
-                    if (line.Split(new[] { '#' })[0].Trim().StartsWith("C"))
+                    // The text before any '#' decides the line kind: "C" or an inactive "_" marks
+                    // the core header, and anything else is taken as a value row.
+                    if (line.Split(new[] { '#' })[0].Trim().StartsWith("C") || line.Split(new[] { '#' })[0].Trim().StartsWith("_"))
                     {
                         string validCores = line.Split(new[] { '#' })[0].Trim();
 
@@ -101,8 +100,6 @@ namespace TDMSLibrary2DSoC
                                                     // match the column order of the value rows, because
                                                     // the series are paired with names by index.
                                                     cores.Add(ncore.Groups[groupnumforCores].Value);
-                                                    // Counted but not compared against the row width
-                                                    // here, unlike in checkTtraceSyntax.
                                                     noOfValuesc++;
                                                 }
 
@@ -159,14 +156,9 @@ namespace TDMSLibrary2DSoC
                                                 if (!n.Groups[groupnum].Value.Equals(""))
                                                 {
                                                     float f = 0;
-                                                    // The return value of TryParse is ignored. A failed
-                                                    // parse leaves f at 0, so the zero check below
-                                                    // catches both a failed parse and a real 0 reading.
-                                                    float.TryParse(n.Groups[groupnum].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out f);
-                                                    // A reading of exactly 0, such as "0" or "0.00", is
-                                                    // rejected as a format error. The message then shows
-                                                    // the parsed value (0), not the raw text.
-                                                    if (f == 0)
+                                                    // A value that does not parse is a format error. A
+                                                    // reading of 0, such as an idle core's, is kept.
+                                                    if (!float.TryParse(n.Groups[groupnum].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out f))
                                                     {
                                                         ret = true;
                                                         returnVal[0] = "Fail";
@@ -226,6 +218,13 @@ namespace TDMSLibrary2DSoC
                     lineRead++;
                 }
             }
+            // Each column needs a header name, so values without a header, or rows wider than
+            // it, fail.
+            if (returnVal[0] == "OK" && pValues.Count > cores.Count)
+            {
+                returnVal[0] = "Fail";
+                returnVal[1] = "Error:Check syntax in .ptrace file. There are more values than core names.";
+            }
             // Series are built only when every line passed, so on failure pm is left untouched.
             if (returnVal[0] == "OK")
             {
@@ -233,8 +232,7 @@ namespace TDMSLibrary2DSoC
                 {
                     pMeasurementSet pmt = new pMeasurementSet();
                     pmt.powerSerie = new List<cPoint>();
-                    // Column i takes the i-th header name. This throws if the rows have more
-                    // columns than the header has names, or if no header came before the values.
+                    // Column i takes the i-th header name.
                     pmt.coreId = cores[i];
                     for (int j = 0; j < pValues[i].Count; j++)
                     {
@@ -524,11 +522,11 @@ namespace TDMSLibrary2DSoC
                                                     // is allowed here.
                                                     p.y = (float)Math.Round((double)float.Parse(n.Groups[groupnum].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat), 6);
                                                     // Values are written into pm before the row count is
-                                                    // checked. A row that is too long throws on an index
-                                                    // past the created series, a row that is too short
-                                                    // fails below, and either way the earlier values
-                                                    // stay in pm.
-                                                    pm[puCounter].powerSerie.Add(p);
+                                                    // checked. Values past the created series are not
+                                                    // stored, and a row of the wrong width fails below;
+                                                    // either way the earlier values stay in pm.
+                                                    if (puCounter < NoF * NoV)
+                                                        pm[puCounter].powerSerie.Add(p);
                                                     puCounter++;
                                                 }
                                             }
@@ -802,7 +800,7 @@ namespace TDMSLibrary2DSoC
                         continue;
                     }
 
-                    if (line.Split(new[] { '#' })[0].Trim().StartsWith("C"))
+                    if (line.Split(new[] { '#' })[0].Trim().StartsWith("C") || line.Split(new[] { '#' })[0].Trim().StartsWith("_"))
                     {
                         string validCores = line.Split(new[] { '#' })[0].Trim();
 

@@ -258,9 +258,10 @@ namespace TDMSLibrary2DSoC
                                                 thpoint.y = (float)Math.Round(float.Parse(match1.Groups[number].Value, CultureInfo.InvariantCulture.NumberFormat), 6);
                                                 // temps is the column index within the current row
                                                 // and selects the matching set created for the
-                                                // header. The header must therefore come before any
-                                                // data row.
-                                                tm[temps].thermalSerie.Add(thpoint);
+                                                // header. Values past those sets, or before the
+                                                // header, are not stored, and the row fails below.
+                                                if (temps < cNumOfFunBlocks * cNumOfLayers)
+                                                    tm[temps].thermalSerie.Add(thpoint);
                                                 temps++;
                                             }
                                         }
@@ -565,7 +566,7 @@ namespace TDMSLibrary2DSoC
                         continue;
                     }
                     //Examine the header lines that declare the core names inside the .trace file.
-                    if (readline.Split('#')[0].Trim().StartsWith("C"))
+                    if (readline.Split('#')[0].Trim().StartsWith("C") || readline.Split('#')[0].Trim().StartsWith("_"))
                     {
                         string modReadline = readline.Split('#')[0].Trim();
                         int[] numbers = regex_Hhead.GetGroupNumbers();
@@ -639,11 +640,9 @@ namespace TDMSLibrary2DSoC
                                             if (groupname == "values" && match1.Groups[number].Value != "")
                                             {
                                                 float tmp = 0;
-                                                // TryParse leaves 0 when parsing fails, so the zero
-                                                // test below rejects both unparsable text and a
-                                                // literal 0 value.
-                                                float.TryParse(match1.Groups[number].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out tmp);
-                                                if (tmp == 0)
+                                                // Text that does not parse is rejected; a 0 value is
+                                                // kept.
+                                                if (!float.TryParse(match1.Groups[number].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat, out tmp))
                                                 {
                                                     found = true;
                                                     messages[0] = "Fail";
@@ -694,6 +693,13 @@ namespace TDMSLibrary2DSoC
                     }
                     lineCounter++;
                 }
+            }
+            // Each column needs a header name, so values without a header, or rows wider than it,
+            // fail.
+            if (messages[0] == "OK" && cellPwr.Count > cores.Count)
+            {
+                messages[0] = "Fail";
+                messages[1] = "Error:Check syntax in .ptrace file. There are more values than core names.";
             }
             // Series are built only for a file that passed. Each column i takes its name from
             // cores[i].
@@ -771,7 +777,7 @@ namespace TDMSLibrary2DSoC
                         continue;
                     }
                     //Examine the header lines that declare the core names inside the .trace file.
-                    if (readline.Split('#')[0].Trim().StartsWith("C"))
+                    if (readline.Split('#')[0].Trim().StartsWith("C") || readline.Split('#')[0].Trim().StartsWith("_"))
                     {
                         string modReadline = readline.Split('#')[0].Trim();
                         int[] numbers = regex_Hhead.GetGroupNumbers();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TDMSLibrary2DSoC;
@@ -143,6 +144,50 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Equal("soc1:FAIL", sc.SCResults.CONFIGMESSAGES[0]);
             Assert.Contains("Method:No value.", sc.SCResults.CONFIGMESSAGES);
             Assert.Null(sc.SCResults.CONFIG[2]);
+        }
+
+        /// <summary>
+        /// The readers of traces, totals, schedules and the timescale take zero readings, an
+        /// inactive first core, two-digit islands and comments, and fail without throwing on rows
+        /// wider than their header or before it.
+        /// </summary>
+        [Fact]
+        public void TracesTotalsAndSchedules()
+        {
+            string dir = Data.Copy();
+            SyntaxChecker sc = new SyntaxChecker();
+            TimeScale period = new TimeScale(10, "us");
+            string ptrace = Path.Combine(dir, "t.ptrace");
+            File.WriteAllLines(ptrace, new[] { "_1 C2", "0.0 0.5", "0.1 0.2" });
+            Assert.Equal("OK", sc.checkPtraceSyntax(ptrace, period, new List<pMeasurementSet>())[0]);
+            Assert.Equal("OK", sc.checkPtraceSyntaxFP(ptrace, period, new List<pMeasurementSet>())[0]);
+            foreach (string[] lines in new[] { new[] { "_1 C2", "0.1 0.2 0.3" }, new[] { "0.1 0.2" } })
+            {
+                File.WriteAllLines(ptrace, lines);
+                Assert.Equal("Fail", sc.checkPtraceSyntax(ptrace, period, new List<pMeasurementSet>())[0]);
+                Assert.Equal("Fail", sc.checkPtraceSyntaxFP(ptrace, period, new List<pMeasurementSet>())[0]);
+            }
+
+            string totals = Path.Combine(dir, "t.ptotal2D");
+            File.WriteAllLines(totals, new[] { "0.0\t0.5" });
+            Assert.Equal("OK", sc.checkPtotalSyntax(totals, 1, new List<List<double>>())[0]);
+            Assert.Equal("OK", sc.checkPtotalSyntax(File.ReadAllLines(totals), period, new List<pMeasurementSet>())[0]);
+
+            string cptrace = Path.Combine(dir, "t.cptrace");
+            string cttrace = Path.Combine(dir, "t.cttrace");
+            foreach (string[] lines in new[] { new[] { "timescale:10:us, NoF:1, NoV:2", "0.1 0.2 0.3" }, new[] { "0.1 0.2", "timescale:10:us, NoF:1, NoV:2" } })
+            {
+                File.WriteAllLines(cptrace, lines);
+                File.WriteAllLines(cttrace, lines);
+                Assert.Equal("Fail", sc.checkCPtraceSyntaxSimple(cptrace, new List<pMeasurementSet>())[0]);
+                Assert.Equal("Fail", sc.checkCTtraceSyntaxSimple(cttrace, new List<tMeasurementSet>())[0]);
+            }
+
+            Assert.Equal(12, sc.checkScheduleLinesSyntax("I12,C3,V1 0 0 10 10").island);
+            File.WriteAllLines(Path.Combine(dir, "timescale.txt"), new[] { "# period of the traces", "", "20:us # written by the scheduler" });
+            TimeScale read = sc.getTimeScale(Path.Combine(dir, "soc1.soc"));
+            Assert.Equal(20, read.period);
+            Assert.Equal("us", read.unit);
         }
 
         /// <summary>
