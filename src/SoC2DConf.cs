@@ -613,18 +613,19 @@ namespace TDMSLibrary2DSoC {
                 }
                 #endregion
             }
+            // FQ and tatef are in the loaded frequency unit. The factor is its scale over the chosen
+            // unit's scale.
+            float rescale = Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c);
             for (int g = 0; g < FQ.Length; g++) {
-                // FQ and tatef are in the loaded frequency unit. The factor is its scale over the
-                // chosen unit's scale.
-                FQ[g] = FQ[g] * Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c);
+                FQ[g] = FQ[g] * rescale;
             }
             // Fmax is compared with FQ, so it moves into the same unit.
             for (int v = 0; v < Fmax.GetLength(0); v++) {
                 for (int g = 0; g < Fmax.GetLength(1); g++) {
-                    Fmax[v, g] = Fmax[v, g] * Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c);
+                    Fmax[v, g] = Fmax[v, g] * rescale;
                 }
             }
-            ATEF = (int)(tatef * Convert.ToSingle(mu.unitsByAbrev[loadedFrequencyUnit].c / mu.unitsByAbrev[baseunits[3]].c));
+            ATEF = (int)(tatef * rescale);
             Loadstats();
         }
         /// <summary>
