@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Threading.Tasks;
 
 namespace TDMSLibrary2DSoC
 {
@@ -69,10 +68,7 @@ namespace TDMSLibrary2DSoC
 
             for (int k = 0; loadedunits != null && k < loadedunits.Length; k++)
             {
-                if (loadedunits != null)
-                {
-                    baseunits[k] = loadedunits[k];
-                }
+                baseunits[k] = loadedunits[k];
             }
         }
 
@@ -132,11 +128,11 @@ namespace TDMSLibrary2DSoC
                 {
                     // The core is passed as its position in soc.C. selectedV is 1-based, which is
                     // why tables are indexed with V - 1.
-                    rTask = new Task(Array.IndexOf<int>(soc.C, c[k].core), c[k].selectedV, c[k].selectedFQ, soc, use_power_intervals);
+                    rTask = new Task(Array.IndexOf(soc.C, c[k].core), c[k].selectedV, c[k].selectedFQ, soc, use_power_intervals);
                 }
                 else
                 {
-                    rTask = new Task(Array.IndexOf<int>(soc.C, c[k].core), c[k].selectedV, c[k].selectedFQ, soc);
+                    rTask = new Task(Array.IndexOf(soc.C, c[k].core), c[k].selectedV, c[k].selectedFQ, soc);
                 }
                 rTask.taskID = c[k].taskID;
                 rTask.setET(c[k].t[c[k].selectedFQ, c[k].selectedV - 1]);
@@ -202,12 +198,12 @@ namespace TDMSLibrary2DSoC
                                     // Interval power is scaled by 1,000,000 to be compared with
                                     // power_limit. For example, a peak of 0.00002 becomes 20. The
                                     // island's static power is then added.
-                                    max = (float)(indPik.Max() * 1000000) + soc.spower[n[i].island - 1, n[i].selectedV - 1];
+                                    max = indPik.Max() * 1000000 + soc.spower[n[i].island - 1, n[i].selectedV - 1];
 
                                 }
                                 else
                                 {
-                                    max = (float)(indPik.Max() * 1000000);
+                                    max = indPik.Max() * 1000000;
                                 }
 
                                 if (max > power_limit[n[i].island - 1])
@@ -291,11 +287,11 @@ namespace TDMSLibrary2DSoC
                                     {
                                         pwrsum += soc.spower[u, soc.V.Length - 1];
                                     }
-                                    max = (float)(indPik.Max() * 1000000) + pwrsum;
+                                    max = indPik.Max() * 1000000 + pwrsum;
                                 }
                                 else
                                 {
-                                    max = (float)(indPik.Max() * 1000000);
+                                    max = indPik.Max() * 1000000;
                                 }
 
                                 if (max > power_limit[0])

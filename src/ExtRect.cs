@@ -191,11 +191,11 @@ namespace TDMSLibrary2DSoC
                 {
                     if (spower_enable)
                     {
-                        M = (float)(this.pik.Max() * 1000000) + wnPower;
+                        M = this.pik.Max() * 1000000 + wnPower;
                     }
                     else
                     {
-                        M = (float)(this.pik.Max() * 1000000);
+                        M = this.pik.Max() * 1000000;
                     }
 
                     while (M > power_limit[this.island - 1])
@@ -215,11 +215,11 @@ namespace TDMSLibrary2DSoC
                             }
                             if (spower_enable)
                             {
-                                M = (float)this.pik.Max() * 1000000 + wnPower;
+                                M = this.pik.Max() * 1000000 + wnPower;
                             }
                             else
                             {
-                                M = (float)this.pik.Max() * 1000000;
+                                M = this.pik.Max() * 1000000;
                             }
                         }
                     }
@@ -228,11 +228,11 @@ namespace TDMSLibrary2DSoC
                 {
                     if (spower_enable)
                     {
-                        M = (float)this.pk[sFQ, sV - 1] + wnPower;
+                        M = this.pk[sFQ, sV - 1] + wnPower;
                     }
                     else
                     {
-                        M = (float)this.pk[sFQ, sV - 1];
+                        M = this.pk[sFQ, sV - 1];
                     }
 
                     while (M > power_limit[this.island - 1])
@@ -248,11 +248,11 @@ namespace TDMSLibrary2DSoC
                             setsFQ(FIndex);
                             if (spower_enable)
                             {
-                                M = (float)this.pk[sFQ, sV - 1] + wnPower;
+                                M = this.pk[sFQ, sV - 1] + wnPower;
                             }
                             else
                             {
-                                M = (float)this.pk[sFQ, sV - 1];
+                                M = this.pk[sFQ, sV - 1];
                             }
                         }
                     }
@@ -291,11 +291,11 @@ namespace TDMSLibrary2DSoC
 
                     if (spower_enable)
                     {
-                        M = (float)this.pik.Max() * 1000000 + wnPower;
+                        M = this.pik.Max() * 1000000 + wnPower;
                     }
                     else
                     {
-                        M = (float)this.pik.Max() * 1000000;
+                        M = this.pik.Max() * 1000000;
                     }
 
                     while (M > power_limit[0])
@@ -315,11 +315,11 @@ namespace TDMSLibrary2DSoC
                             }
                             if (spower_enable)
                             {
-                                M = (float)this.pik.Max() * 1000000 + wnPower;
+                                M = this.pik.Max() * 1000000 + wnPower;
                             }
                             else
                             {
-                                M = (float)this.pik.Max() * 1000000;
+                                M = this.pik.Max() * 1000000;
                             }
                         }
                     }
@@ -328,11 +328,11 @@ namespace TDMSLibrary2DSoC
                 {
                     if (spower_enable)
                     {
-                        M = (float)this.pk[sFQ, sV - 1] + wnPower;
+                        M = this.pk[sFQ, sV - 1] + wnPower;
                     }
                     else
                     {
-                        M = (float)this.pk[sFQ, sV - 1];
+                        M = this.pk[sFQ, sV - 1];
                     }
                     while (M > power_limit[0])
                     {
@@ -347,11 +347,11 @@ namespace TDMSLibrary2DSoC
                             setsFQ(FIndex);
                             if (spower_enable)
                             {
-                                M = (float)this.pk[sFQ, sV - 1] + wnPower;
+                                M = this.pk[sFQ, sV - 1] + wnPower;
                             }
                             else
                             {
-                                M = (float)this.pk[sFQ, sV - 1];
+                                M = this.pk[sFQ, sV - 1];
                             }
                         }
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Threading.Tasks;
 
 namespace TDMSLibrary2DSoC
 {
@@ -53,10 +52,7 @@ namespace TDMSLibrary2DSoC
 
             for (int k = 0; loadedunits != null && k < loadedunits.Length; k++)
             {
-                if (loadedunits != null)
-                {
-                    baseunits[k] = loadedunits[k];
-                }
+                baseunits[k] = loadedunits[k];
             }
         }
 

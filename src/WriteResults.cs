@@ -33,8 +33,8 @@ namespace TDMSLibrary2DSoC
 			});
 			// Scale factors fit the width of all buses, plus 1% margin, into 19 units and the
 			// schedule length into 28000 units.
-			double adf = 19.0 / (1.01 * (double)soc.ATEF * (double)soc.BusNum);
-			double adt = 28000.0 / (1.01 * (double)current[current.Count - 1].ET);
+			double adf = 19.0 / (1.01 * soc.ATEF * soc.BusNum);
+			double adt = 28000.0 / (1.01 * current[current.Count - 1].ET);
 			outarray[0] = @"\documentclass{article}";
 			outarray[1] = @"\usepackage{tikz}";
 			outarray[2] = @"\begin{document}";
