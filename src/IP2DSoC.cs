@@ -1017,7 +1017,7 @@ namespace TDMSLibrary2DSoC
                 {
                     for (int vi = 0; vi < vN; vi++)
                     {
-                        TIME[fi,vi] = (float) TI_TIME[fi + vi * fN];
+                        TIME[fi,vi] = TI_TIME[fi + vi * fN];
 
                     }
                 }
@@ -1098,7 +1098,7 @@ namespace TDMSLibrary2DSoC
                 {
                     for (int vi = 0; vi < vN; vi++)
                     {
-                        P[fi, vi] = (float)P_CORE[fi + vi * fN];
+                        P[fi, vi] = P_CORE[fi + vi * fN];
 
                     }
                 }

@@ -88,9 +88,7 @@ namespace TDMSLibrary2DSoC {
             // Each loaded unit overrides the default at the same position. A shorter array leaves
             // the remaining defaults untouched; a longer array throws IndexOutOfRangeException.
             for (int tu = 0; loadedunits != null && tu < loadedunits.Length; tu++) {
-                if (loadedunits != null) {
-                    baseunits[tu] = loadedunits[tu];
-                }
+                baseunits[tu] = loadedunits[tu];
             }
             if (SOCName != null) {
                 rssoct = File.ReadAllLines(SOCfile);

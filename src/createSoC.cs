@@ -1021,10 +1021,10 @@ namespace TDMSLibrary2DSoC
             //WF
             //Sqrt of island surface rounded, to get initial width for core placement, or the widest
             //core's width when that is larger. Height was taken as arbitrary value.
-            float width = Math.Max((float)Math.Round(Math.Sqrt((float)maxsurface)), islandcores.Max(c => c.Frame.rect.width));
+            float width = Math.Max((float)Math.Round(Math.Sqrt(maxsurface)), islandcores.Max(c => c.Frame.rect.width));
             // Height only needs to be large enough that no core fails to fit vertically. The real
             // height is taken from the placed cores below.
-            float height = (float)50000;
+            float height = 50000;
             coreFrame frame = new coreFrame(new Rect(0, 0, width, height), "m");
 
             //WF: wrapper included
@@ -1047,10 +1047,10 @@ namespace TDMSLibrary2DSoC
                 //WF: populate island with free rectangles at borders
                 foreach (IPCORE core in freeRectangles)
                 {
-                    float x0 = ((float)0.0);
-                    float x1 = ((float)0.0);
-                    float y0 = ((float)0.0);
-                    float y1 = ((float)0.0);
+                    float x0 = 0;
+                    float x1 = 0;
+                    float y0 = 0;
+                    float y1 = 0;
 
                     // Only free rectangles that start inside the bounding box are kept, clipped to
                     // its right and top edges.
@@ -1311,8 +1311,8 @@ namespace TDMSLibrary2DSoC
         private IPCORE ScoreRectWFP(List<IPCORE> freeRectangles, List<IPCORE> usedRectangles, IPCORE core, int positionScore, ref float score1, ref float score2)
         {
             IPCORE newNode = new IPCORE("", new LibraryInfo(), new coreFrame(new Rect(), "m"), new coreFactor(), new TDMFrequency(), new supportedVoltages(), new testTime(), new stateRetention(), new testPower(), new testStaticPower(), 0, 0, 0, new testWrapper());
-            score1 = (float)2147483647;
-            score2 = (float)2147483647;
+            score1 = int.MaxValue;
+            score2 = int.MaxValue;
             //WF: position score method option removed
             return FindPositionForNewNodeBottomLeftWFP(freeRectangles, usedRectangles, core, ref score1, ref score2);
         }
@@ -1490,18 +1490,18 @@ namespace TDMSLibrary2DSoC
                 //WF: refactored for proper naming in flpfile
                 if (core.coreName.StartsWith("idle"))
                 {
-                    strflplist.Add(core.coreName + "\t" + (0.000001 * (double)core.Frame.rect.width).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.height).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.xMin).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.yMin).ToString(CultureInfo.InvariantCulture.NumberFormat));
+                    strflplist.Add(core.coreName + "\t" + (0.000001 * core.Frame.rect.width).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.height).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.xMin).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.yMin).ToString(CultureInfo.InvariantCulture.NumberFormat));
                     strcorelist.Add(core.coreName);
                 }
                 else if (core.coreName.StartsWith("_"))
                 {
-                    strflplist.Add(core.coreName + core.island.ToString() + "\t" + (0.000001 * (double)core.Frame.rect.width).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.height).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.xMin).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.yMin).ToString(CultureInfo.InvariantCulture.NumberFormat));
+                    strflplist.Add(core.coreName + core.island.ToString() + "\t" + (0.000001 * core.Frame.rect.width).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.height).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.xMin).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.yMin).ToString(CultureInfo.InvariantCulture.NumberFormat));
                     strcorelist.Add(core.coreName + core.island.ToString());
                 }
                 else
                 {
                     //WF: width and height obtained in SI units of measurement for Hotspot app
-                    strflplist.Add("C" + core.index.ToString() + "\t" + (0.000001 * (double)core.Frame.rect.width).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.height).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.xMin).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * (double)core.Frame.rect.yMin).ToString(CultureInfo.InvariantCulture.NumberFormat));
+                    strflplist.Add("C" + core.index.ToString() + "\t" + (0.000001 * core.Frame.rect.width).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.height).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.xMin).ToString(CultureInfo.InvariantCulture.NumberFormat) + "\t" + (0.000001 * core.Frame.rect.yMin).ToString(CultureInfo.InvariantCulture.NumberFormat));
                     //WF: name as C+index islands
                     strcorelist.Add("C" + core.index.ToString());
                 }
@@ -1964,7 +1964,7 @@ namespace TDMSLibrary2DSoC
             List<double> dataset = new List<double>();
             for (int i = 0; i < LoadPerCore.Length; i++)
             {
-                dataset.Add((double)LoadPerCore[i]);
+                dataset.Add(LoadPerCore[i]);
             }
             ls.max = dataset.Max();
             ls.min = dataset.Min();

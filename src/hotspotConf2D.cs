@@ -202,11 +202,11 @@ namespace TDMSLibrary2DSoC
                     // The totals are in watts, so they are multiplied by 1e6 to compare with
                     // limits given in microwatts. Per-island checks run only when there is one
                     // limit per island.
-                    if (power_enable && power_limit.Length == total.Length && total[i] * 1000000 > (float)power_limit[i])
+                    if (power_enable && power_limit.Length == total.Length && total[i] * 1000000 > power_limit[i])
                     { System.Console.WriteLine("Power consumption violation (if static power is also considered)"); }
                 }
                 // A single limit is treated as a whole-chip budget.
-                if (power_enable && power_limit.Length == 1 && soc_total * 1000000 > (float)power_limit[0])
+                if (power_enable && power_limit.Length == 1 && soc_total * 1000000 > power_limit[0])
                 { System.Console.WriteLine("Power consumption violation (if static power is also considered)"); }
                 lines2000.Add(totaltrace.TrimEnd('\t'));
                 scheduletime = scheduletime + System.Convert.ToSingle(timescale.period);
@@ -656,7 +656,7 @@ namespace TDMSLibrary2DSoC
                     if (power_enable && power_limit.Length == total.Length && total[j] > (float)(power_limit[j] * 0.000001))
                     { Console.WriteLine("Power consumption violation (if static power is also considered)"); }
                 }
-                if (power_enable && power_limit.Length == 1 && soc_total * 1000000 > (float)power_limit[0])
+                if (power_enable && power_limit.Length == 1 && soc_total * 1000000 > power_limit[0])
                 { Console.WriteLine("Power consumption violation (if static power is also considered)"); }
                 lines2000.Add(totaltrace.TrimEnd('\t'));
             }
