@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using static TDMSLibrary2DSoC.createSoC;
 using RTree;
 
 namespace TDMSLibrary2DSoC

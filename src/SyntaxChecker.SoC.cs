@@ -648,7 +648,6 @@ namespace TDMSLibrary2DSoC
             int counter1 = 1;
             int counter2 = 1;
             List<string> valuesList = new List<string>();
-            List<string> blah = new List<string>();
             // Entries may repeat any number of times, including none. Counts are checked
             // afterwards and are not enforced by the pattern.
             string patternLine = @"^" + @"\[{1}(?<" + group + @">\(" + symbol1[0] + @"\d+," + symbol2[0] + @"\d+\)\d+(\.\d+)?)*\]$";
@@ -770,20 +769,20 @@ namespace TDMSLibrary2DSoC
                 // This check runs on the raw input and needs each pair and its value to be separated
                 // by blanks. For example "(I1,V1) 0.9" gives two tokens per value, while
                 // "(I1,V1)0.9" gives only one and fails.
-                string[] blahblah = input.Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (blahblah.Length == ((valuesList.Count()) * 2))
+                string[] tokens = input.Split('[')[1].Split(']')[0].Trim().Replace("\t", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (tokens.Length == ((valuesList.Count()) * 2))
                 {
-                    List<string> blah2 = new List<string>();
-                    for (int i = 0; i < blahblah.Length; i++)
+                    List<string> valueTokens = new List<string>();
+                    for (int i = 0; i < tokens.Length; i++)
                     {
                         // The pair token is removed because it contains the first symbol. What
                         // remains must be one of the values already parsed.
-                        if (!blahblah[i].Contains(symbol1[0]) && blahblah[i] != "")
+                        if (!tokens[i].Contains(symbol1[0]) && tokens[i] != "")
                         {
-                            blah2.Add(blahblah[i]);
+                            valueTokens.Add(tokens[i]);
                         }
                     }
-                    if (blah2.Except(valuesList).Count() > 0)
+                    if (valueTokens.Except(valuesList).Count() > 0)
                     {
                         SOCMessages[0] = "Fail";
                         SOCMessages[1] = "Check spaces between values in " + group + ".";

@@ -27,7 +27,7 @@ namespace TDMSLibrary2DSoC
 			string n = "";
 			int ln = 0;
 			string[] result = { "OK", "Proceed:OK" };
-			bool flag = true;			
+			bool noValues = true;			
 			// A data line must be exactly one block name (C or underscore plus digits) and one
 			// decimal value; pattern2 then extracts the parts.
 			string pattern1 = @"^(?<core>(C|_{1})\d+)\s*(?<value>\d+\.\d+)$";
@@ -42,9 +42,9 @@ namespace TDMSLibrary2DSoC
 					ln++;
 				else
 				{
-					// Any data line clears the flag, so a file with only skipped lines fails as
+					// Any data line clears noValues, so a file with only skipped lines fails as
 					// having no values.
-					flag = false;
+					noValues = false;
 					//Función eliminación de comentarios al final de línea
 					string edit_l = line.Trim().Split('#')[0].Trim();
 					Regex rg1 = new Regex(pattern1);
@@ -83,7 +83,7 @@ namespace TDMSLibrary2DSoC
 					ln++;
 				}
 			}
-			if (flag)
+			if (noValues)
 			{
 				result[0] = "Fail";
 				result[1] = "Error:File hasn't values. ";

@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Text.RegularExpressions;
-using static TDMSLibrary2DSoC.SyntaxChecker;
 using System;
 using System.IO;
 using System.Collections.Generic;

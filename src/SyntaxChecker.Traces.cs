@@ -520,7 +520,7 @@ namespace TDMSLibrary2DSoC
                                                     // '.' is always the decimal mark, and rounded to 6
                                                     // decimal places. Unlike the other checks, a 0 value
                                                     // is allowed here.
-                                                    p.y = (float)Math.Round((double)float.Parse(n.Groups[groupnum].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat), 6);
+                                                    p.y = (float)Math.Round(float.Parse(n.Groups[groupnum].Value, NumberStyles.Number, CultureInfo.InvariantCulture.NumberFormat), 6);
                                                     // Values are written into pm before the row count is
                                                     // checked. Values past the created series are not
                                                     // stored, and a row of the wrong width fails below;
