@@ -1826,8 +1826,7 @@ namespace TDMSLibrary2DSoC
                                         // example, 0.00125 adds 1250.
                                         float temppk_v1 = (float)(1000000 * Math.Round(Math.Round(affectedRects[k].pik[j - (int)Math.Truncate(affectedRects[k].r.yMin / period)], 7), 6));
                                         float temppk_v2 = affectedRects[k].spk[affectedRects[k].sFQ, affectedRects[k].sV - 1];
-                                        float temppower_res = temppk_v1;
-                                        localpower += temppower_res;
+                                        localpower += temppk_v1;
                                         if (isstated[affectedRects[k].island - 1] == 0)
                                         {
                                             stPower += staticPower[affectedRects[k].island - 1, affectedRects[k].sV - 1];
