@@ -77,8 +77,8 @@ namespace TDMSLibrary2DSoC
 
             // Cell width divides die width by conf.rows and cell height divides by conf.cols; e.g.
             // width 0.01 with 4 rows gives 0.0025.
-            this.cw = (float)Math.Round(Enumerable.Max(fpwidth) / conf.rows, 6);
-            this.ch = (float)Math.Round(Enumerable.Max(fpheight) / conf.cols, 6);
+            this.cw = (float)Math.Round(fpwidth.Max() / conf.rows, 6);
+            this.ch = (float)Math.Round(fpheight.Max() / conf.cols, 6);
 
             // Rebuilding the bin from the rounded cell size can differ slightly from the raw die
             // extent.
@@ -86,8 +86,8 @@ namespace TDMSLibrary2DSoC
             this.binheight = conf.cols * this.ch;
          
 
-            this.surface = Enumerable.Max(this.fsurface);
-            this.NormalBinheight = Enumerable.Max(this.fpheight);
+            this.surface = this.fsurface.Max();
+            this.NormalBinheight = this.fpheight.Max();
             
 
 
@@ -118,15 +118,15 @@ namespace TDMSLibrary2DSoC
             // twice.
             this.fsurface[0] = GetSurface();
 
-            this.cw = (float)Math.Round(Enumerable.Max(fpwidth) / conf.rows, 6);
-            this.ch = (float)Math.Round(Enumerable.Max(fpheight) / conf.cols, 6);
+            this.cw = (float)Math.Round(fpwidth.Max() / conf.rows, 6);
+            this.ch = (float)Math.Round(fpheight.Max() / conf.cols, 6);
 
             this.binwidth = conf.rows * this.cw;
             this.binheight = conf.cols * this.ch;
 
 
-            this.surface = Enumerable.Max(this.fsurface);
-            this.NormalBinheight = Enumerable.Max(this.fpheight);
+            this.surface = this.fsurface.Max();
+            this.NormalBinheight = this.fpheight.Max();
         }
 
         /// <summary>

@@ -1968,10 +1968,10 @@ namespace TDMSLibrary2DSoC
             }
             ls.max = dataset.Max();
             ls.min = dataset.Min();
-            ls.mean = StatisticsListExtension.Mean(dataset);
-            ls.variance = StatisticsListExtension.Variance(dataset);
-            ls.samplevariation = StatisticsListExtension.SampleVariance(dataset, ls.mean, 0, dataset.Count);
-            ls.standarddeviation = StatisticsListExtension.StandardDeviation(dataset);
+            ls.mean = dataset.Mean();
+            ls.variance = dataset.Variance();
+            ls.samplevariation = dataset.SampleVariance(ls.mean, 0, dataset.Count);
+            ls.standarddeviation = dataset.StandardDeviation();
         }
 
         /// <summary>
