@@ -115,6 +115,24 @@ namespace TDMSLibrary2DSoC.Tests
             return output.ToString();
         }
 
+        /// <summary>
+        /// Runs the call with de-DE, which writes a comma as the decimal mark, as the current
+        /// culture.
+        /// </summary>
+        public static void UnderGermanCulture(Action call)
+        {
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                call();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         public static void Replace(string file, string oldText, string newText)
         {
             string text = File.ReadAllText(file);

@@ -190,17 +190,8 @@ namespace TDMSLibrary2DSoC.Tests
         {
             string dir = Data.Copy();
             SoC2DConf soc = Data.Load(dir, "", Data.NoThermal);
-            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            List<Task> tasks;
-            try
-            {
-                tasks = RunGreedy(soc, 0, soc.Plimit, producePtrace: true);
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
-            }
+            List<Task> tasks = null;
+            Data.UnderGermanCulture(() => tasks = RunGreedy(soc, 0, soc.Plimit, producePtrace: true));
             float end = tasks.Max(t => t.ET);
             SyntaxChecker sc = new SyntaxChecker();
             List<pMeasurementSet> power = new List<pMeasurementSet>();
@@ -246,16 +237,7 @@ namespace TDMSLibrary2DSoC.Tests
             Assert.Equal("timescale:10:us", byFrequency[0]);
             Assert.Equal("20\t10\t10\t10\t10", byFrequency[1]);
             Assert.Equal("20\t10\t10\t10\t10", byFrequency[2]);
-            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
-            {
-                sc.handlecptrace(trace, 1, false);
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = culture;
-            }
+            Data.UnderGermanCulture(() => sc.handlecptrace(trace, 1, false));
             string[] byVoltage = File.ReadAllLines(Path.Combine(dir, "scan_new.cptrace"));
             Assert.StartsWith("6.712810\t9.000000\t11.621901\t6.712810\t", byVoltage[1]);
         }
