@@ -156,8 +156,8 @@ namespace TDMSLibrary2DSoC
 
         /// <summary>
         /// Starting at currentFindex, finds the first frequency index that meets Fmax and the power
-        /// limit, and returns it, or the last index when none does. sFQ is set back to its value on entry, and pik is reloaded for
-        /// that index when use_power_intervals is set.
+        /// limit, and returns it, or the last index when none does. sFQ is set back to its value on
+        /// entry, and pik is reloaded for that index when use_power_intervals is set.
         /// </summary>
         public int testCorePowerLimitFunction(int currentFindex, Task task, float[,] staticPower, float[] power_limit, bool use_power_intervals, bool spower_enable)
         {

@@ -777,7 +777,7 @@ namespace TDMSLibrary2DSoC
                     {
                         // The pair token is removed because it contains the first symbol. What
                         // remains must be one of the values already parsed.
-                        if (!tokens[i].Contains(symbol1[0]) && tokens[i] != "")
+                        if (!tokens[i].Contains(symbol1[0]))
                         {
                             valueTokens.Add(tokens[i]);
                         }

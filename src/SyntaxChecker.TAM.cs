@@ -237,7 +237,7 @@ namespace TDMSLibrary2DSoC
                     {
                         // Tokens without the first prefix letter are taken as the values, and each
                         // must be one of the values parsed earlier.
-                        if (!input4[i].Contains(symbol1[0]) && input4[i] != "")
+                        if (!input4[i].Contains(symbol1[0]))
                         {
                             values2.Add(input4[i]);
                         }
